@@ -1,0 +1,285 @@
+namespace FileTransfer2 {
+  using System;
+  using System.Text;
+  using System.Security.Cryptography;
+  using u6vTLCjmofaUGRIyJ0K;
+  using PJ6J5BY0lrn1pXtwju6;
+  using ValdaRio.Framework;
+  using fm75luDYTNbf9H0S5Zb;
+  using ValdaRio.Framework.Utils;
+  using System.Threading;
+  using System.IO;
+  using System.Net.Sockets;
+  using System.Net;
+  using zBvlbQ2KMcb6NFrAPe4;
+  using eVPxokjGdsUKLOXjZNk;
+  using cZ93lL2swMSydsgQpiM;
+  using System.Runtime.CompilerServices;
+  
+  // 群文件上传
+  internal class FileSender {
+    private uint fileSize;
+    private byte[] fileData;
+    private ushort sendCount;
+    private bool completed;
+    private PacketBuffer dataBuffer;
+    private ClientSocket socket;
+    private QQClient client;
+    private QQUser user;
+    private byte[] receiveBuffer;
+    private AutoResetEvent responseSignal;
+    private IPAddress serverAddress;
+    private string sessionToken;
+    private string fileName;
+    private byte[] serverPayload;
+    private byte[] fileMd5;
+    private uint userNumber;
+    
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public AutoResetEvent GetResponseSignal() {
+      return this.responseSignal;
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void SetResponseSignal(AutoResetEvent a) {
+      this.responseSignal = a;
+    }
+    
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public IPAddress GetServerAddress() {
+      return this.serverAddress;
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void SetServerAddress(IPAddress a) {
+      this.serverAddress = a;
+    }
+    
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public string GetSessionToken() {
+      return this.sessionToken;
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void SetSessionToken(string a) {
+      this.sessionToken = a;
+    }
+    
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public string GetFileName() {
+      return this.fileName;
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void SetFileName(string a) {
+      this.fileName = a;
+    }
+    
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public byte[] GetServerPayload() {
+      return this.serverPayload;
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void SetServerPayload(byte[] a) {
+      this.serverPayload = a;
+    }
+    
+    public byte[] md5 {
+      [MethodImpl(MethodImplOptions.NoInlining)]
+      get {
+        return this.fileMd5;
+      }
+      [MethodImpl(MethodImplOptions.NoInlining)]
+      set {
+        this.fileMd5 = value;
+      }
+    }
+    
+    public uint UserNumber {
+      [MethodImpl(MethodImplOptions.NoInlining)]
+      get {
+        return this.userNumber;
+      }
+      [MethodImpl(MethodImplOptions.NoInlining)]
+      set {
+        this.userNumber = value;
+      }
+    }
+
+    // 构造函数，从某个指定文件上传
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public FileSender(QQClient a, uint b, string c) {
+      // Reply buffer of 10240 bytes; a longer server reply arrives over several receive callbacks,
+      // and each one counts as a reply.
+      this.receiveBuffer = new byte[10240];
+      string filepath = Util.MapPath(CodePageResolver.hsvXyzcINHu(280796), true);
+      string filename = Path.Combine(filepath, c);
+      
+      // A missing file returns early and leaves every field at its default, so fileData, md5,
+      // dataBuffer and client stay null.
+      if (!File.Exists(filename)) {
+        // 文件没找到
+        return;
+      }
+      
+      // 初始化
+      this.fileData = File.ReadAllBytes(filename);
+      this.fileSize = (uint)this.fileData.Length;
+      // Whole-file digest. It is sent in the upload request, with every chunk, and in the
+      // confirmation record.
+      this.md5 = MD5.Create().ComputeHash(this.fileData);
+      this.dataBuffer = new PacketBuffer(this.fileData);
+      this.completed = false;
+      
+      this.client = a;
+      this.user = a.User;
+      
+      this.UserNumber = b;
+      
+      this.SetFileName(c);
+    }
+
+    // 向服务器提交写入请求等待回应并且通讯
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public byte[] DownloadFile(int a) {
+      this.SetResponseSignal(new AutoResetEvent(false));
+      
+      // 发送请求
+      ClientRequest b = new ClientRequest(this.client);
+      b.fQBXc2yimII(RequestType.Upload);
+      b.DTgXcrrCCQ1(this.GetFileName());
+      b.c2LXckQeO5J(this.fileSize);
+      b.md5 = this.md5;
+      b.QQ = this.UserNumber;
+      
+      // 接到响应
+      ServerResponse c = this.client.Ku6XeOcW3E7(b, 60000) as ServerResponse;
+      if (c == null) {
+        return null;
+      }
+      
+      // 初始化参数
+      this.SetServerAddress(c.h06X9Ti2UTE());
+      this.SetSessionToken(Util.ToHex(c.KloX9ZicVv4(), string.Empty, CodePageResolver.hsvXyzcINHu(9674)));
+      this.SetServerPayload(c.tZ1X9WOLZyE());
+      
+      //发送请求
+      this.socket = new ClientSocket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+      
+      // 连接服务器
+      this.socket.Connect(this.GetServerAddress(), 80);
+      // Receiving is started before the first chunk is sent, so the reply to that chunk is not
+      // missed.
+      this.BeginReceiveResponse(this.socket);
+      
+      this.SendNextChunk();
+      
+      // 等待超时或者中断
+      this.GetResponseSignal().WaitOne(a);
+      this.socket.Close();
+      
+      // The confirmation record is built only after a completed transfer, so a timeout returns
+      // null.
+      if (this.completed) {
+        // 校验工作
+        PacketBuffer d = new PacketBuffer();
+        d.KytXYJAolsj(6);
+        PacketBuffer e = new PacketBuffer();
+        e.KytXYJAolsj(2);
+        
+        // 填充文件名
+        byte[] f = Encoding.UTF8.GetBytes(this.GetFileName());
+        e.qQaXYTpygxH(f);
+        e.WXUXYwufp41(new byte[]{3, 0, 4});
+        e.RUXXY8rknlF(this.fileSize);
+        e.KytXYJAolsj(4);
+        e.qQaXYTpygxH(this.GetServerPayload());
+        e.WXUXYwufp41(new byte[]{0x14, 0, 4, 0, 0, 0, 0});
+        e.WXUXYwufp41(new byte[]{0xff, 0, 0x63, 0x16, 0x20, 0x20, 0x39, 0x39, 0x31, 0x30, 0x20, 0x38, 0x38, 0x31, 0x44, 0x42});
+        e.WMvXYaCIL2S(string.Format(CodePageResolver.hsvXyzcINHu(340352), this.fileSize));
+        e.KytXYJAolsj(0x65);
+        e.WMvXYaCIL2S(Util.ToHex(this.md5, "", CodePageResolver.hsvXyzcINHu(9674)));
+        e.WMvXYaCIL2S(Path.GetExtension(this.GetFileName()));
+        e.KytXYJAolsj(0x66);
+        e.WXUXYwufp41(this.GetServerPayload());
+        e.KytXYJAolsj(0x41);
+        d.qQaXYTpygxH(e.GUJXYIRq61W());
+        return d.GUJXYIRq61W();
+      }
+      return null;
+    }
+
+    // 接收返回值
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private void BeginReceiveResponse(ClientSocket a) {
+      if ((a != null) && a.Connected) {
+        this.receiveBuffer.Initialize();
+        a.BeginReceive(this.receiveBuffer, 0, this.receiveBuffer.Length, SocketFlags.None, new AsyncCallback(this.OnReceive), a);
+      }
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private void OnReceive(IAsyncResult a) {
+      // Each non-empty reply sends the next chunk or ends the transfer. A zero-byte read changes
+      // nothing, and receiving is started again while the socket stays connected.
+      if ((this.socket != null) && this.socket.Connected) {
+        int num = this.socket.EndReceive(a);
+        
+        if (num > 0) {
+          string xmlstring = Encoding.UTF8.GetString(this.receiveBuffer, 0, num);
+          if (this.dataBuffer.DWOXZjoKmng() > 0) {
+            this.SendNextChunk();
+          } else {
+            this.completed = true;
+            this.GetResponseSignal().Set();
+          }
+        }
+        
+        this.BeginReceiveResponse(this.socket);
+      }
+    }
+
+    // 继续发送
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private void SendNextChunk() {
+      if ((this.socket != null) && this.socket.Connected) {
+        // Captured before the read below, so the header carries where this chunk starts.
+        uint offset = this.dataBuffer.XrMXZ2PyLwW();
+        byte[] data;
+        // Post-increment, so only the first call sees zero. That first chunk is capped at 1000
+        // bytes, and each later call takes the whole count that DWOXZjoKmng returns. If that count
+        // is what is left, 2500 bytes go as 1000 and then 1500.
+        if (this.sendCount++ == 0) {
+          data = this.dataBuffer.aWAXYYLw2Qq(Math.Min(1000u, this.dataBuffer.DWOXZjoKmng()));
+        } else {
+          data = this.dataBuffer.aWAXYYLw2Qq(this.dataBuffer.DWOXZjoKmng());
+        }
+        
+        // The chunk's own digest, sent next to the whole-file digest so each piece can be checked.
+        string datahash = Util.ToHex(MD5.Create().ComputeHash(data), string.Empty, CodePageResolver.hsvXyzcINHu(9674));
+        string webStr = string.Format(CodePageResolver.hsvXyzcINHu(338916), new object[]{
+          this.GetSessionToken(),
+          Util.ToHex(md5, "", CodePageResolver.hsvXyzcINHu(9674)),
+          this.fileSize,
+          datahash,
+          this.GetServerAddress(),
+          data.Length,
+          offset
+        });
+        
+        // The formatted header text is written first and the raw chunk bytes after it, in one
+        // buffer.
+        byte[] sendData = new PacketBuffer().WMvXYaCIL2S(webStr).WXUXYwufp41(data).GUJXYIRq61W();
+        this.socket.BeginSend(sendData, 0, sendData.Length, SocketFlags.None, new AsyncCallback(this.OnSend), null);
+      }
+    }
+    
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private void OnSend(IAsyncResult a) {
+      if ((this.socket != null) && this.socket.Connected) {
+        this.socket.EndSend(a);
+      }
+    }
+  }
+}

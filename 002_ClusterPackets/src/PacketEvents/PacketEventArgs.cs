@@ -1,0 +1,57 @@
+namespace PacketEvents {
+  using System;
+  using iMK7u4yJgVXuxWFFCKQ;
+  using ValdaRio.Framework;
+  using Ii93R2yFgWu9cR9GvpE;
+  using System.Runtime.CompilerServices;
+  
+  // 包接收事件参数
+  internal class PacketEventArgs<I, O>: EventArgs
+      where I: ConnectionSender
+      where O: OutboundMessage {
+    /// <summary>
+    /// Holds the user with one inbound and one outbound packet. The setters are private, so all
+    /// three values are fixed by the constructor.
+    /// </summary>
+    private I inPacket;
+    private O outPacket;
+    private QQUser user;
+    
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public I GetInPacket() {
+      return this.inPacket;
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private void SetInPacket(I value) {
+      this.inPacket = value;
+    }
+    
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public O GetOutPacket() {
+      return this.outPacket;
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private void SetOutPacket(O value) {
+      this.outPacket = value;
+    }
+    
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public QQUser GetUser() {
+      return this.user;
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private void SetUser(QQUser a) {
+      this.user = a;
+    }
+    
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public PacketEventArgs(QQUser a, I inPacket, O outPacket) {
+      this.SetUser(a);
+      this.SetInPacket(inPacket);
+      this.SetOutPacket(outPacket);
+    }
+  }
+}
