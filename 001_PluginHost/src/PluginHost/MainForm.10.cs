@@ -12,33 +12,16 @@ using System.Web;
 using System.Linq;
 using System.Net.Sockets;
 using System.Drawing.Drawing2D;
-using SkinSoft.SkinH;
-using System.Web.UI.WebControls;
-using System.Web.UI.HtmlControls;
 using System.Security.Cryptography;
 using Ionic.Zip;
 using ValdaRio.Framework;
-using ValdaRio.Framework.Tencent;
 using ValdaRio.Framework.Entities;
 using ValdaRio.Framework.Utils;
 using ValdaRio.Framework.SDK;
-using ValdaRio.Framework.Packet;
-using ValdaRio.Framework.Plugin;
-using ValdaRio.Framework.Packet.Element;
-using ValdaRio.Framework.Packet.Form;
-using ValdaRio.Framework.Packet.Action;
-using ValdaRio.Framework.Packet.Event;
-using ValdaRio.Framework.Packet.Tlv;
 using ValdaRio.Forms;
-using ValdaRio.Forms.Minimalist;
-using ValdaRio.Forms.Minimalist.Settings;
 using System.Linq.Expressions;
 using System.Reflection.Emit;
-using ValdaRio.Framework.Emit;
 using Dapper;
-using System.Web.Util;
-using ValdaRio.Framework.APIs;
-using ValdaRio.Framework.APIs.Packs;
 
 namespace PluginHost {
     internal sealed partial class MainForm : FormBase {

@@ -12,9 +12,7 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using ValdaRio.Forms;
 using ValdaRio.Framework;
-using ValdaRio.Framework.API.Entities;
 using ValdaRio.Framework.Entities;
-using ValdaRio.Framework.Json;
 using ValdaRio.Framework.SDK;
 
 namespace PluginHost

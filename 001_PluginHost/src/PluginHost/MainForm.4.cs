@@ -18,10 +18,6 @@ using ValdaRio;
 using ValdaRio.Forms;
 using ValdaRio.Framework;
 using ValdaRio.Framework.SDK;
-using ValdaRio.Forms.SubForms;
-using ValdaRio.Tools;
-using ValdaRio.Framework.Module;
-using ValdaRio.Framework.Common;
 
 namespace PluginHost
 {

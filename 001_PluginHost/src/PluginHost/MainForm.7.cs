@@ -49,7 +49,7 @@ namespace PluginHost
 
 				// Asks the service for notices with an id above lastCheckTicks and reads the reply
 				// as UTF-8 text.
-				var result = Encoding.UTF8.GetString(new HttpWebClient().DownloadData($"https://services.robot-host.example/message/GetNotice?minid={lastCheckTicks}"));
+				var result = Encoding.UTF8.GetString(new HttpWebClient().DownloadData(client.Config.ServiceUrl($"https://services.robot-host.example/message/GetNotice?minid={lastCheckTicks}")));
 
 				var au = JSON.Deserialize<List<Dapper.ValdaRioMessage>>(result);
 
@@ -66,6 +66,8 @@ namespace PluginHost
 						var msg = sb.ToString();
 
 						client.SendAdminQQMessage(msg);
+
+						au.ForEach(_ => lastCheckTicks = Math.Max(lastCheckTicks, _.Id));
 
 						// The e-mail target is the sixth '|'-separated field of the combined text;
 						// with fewer fields this throws after the message was already sent, and

@@ -9,7 +9,6 @@ using System.Windows.Forms;
 using ValdaRio.Forms;
 using ValdaRio.Framework;
 using ValdaRio.Framework.SDK;
-using ValdaRio.Framework.Service;
 using ValdaRio.Framework.Utils;
 
 namespace PluginHost
@@ -209,7 +208,7 @@ namespace PluginHost
         }
         private void OpenAdminForm(object sender, EventArgs e)
         {
-            DialogResult result1 = new FormAdmin(this.client).ShowDialog();
+            DialogResult result1 = new ExtCreditsForm(this.client).ShowDialog();
         }
         private void OpenLanguageForm(object sender, EventArgs e)
         {

@@ -7,7 +7,6 @@
  * it has one. A set Cancel flag ends the walk after a log entry, while an exception is logged with
  * its message and stack trace and the walk moves on.
  */
-using ValdaRio.Framework.Plugins;
 using ValdaRio.Framework.SDK;
 using System;
 namespace PluginHost

@@ -11,19 +11,11 @@ using System.Collections.Generic;
 using System.Security.Cryptography;
 using System.Windows.Forms;
 using System.Runtime.Serialization.Formatters.Binary;
-using SkinH = SkinH_Net.SkinH_Net;
 using Ionic.Zip;
 
-using ValdaRio.UI;
-using ValdaRio.Data;
-using ValdaRio.Protocol;
-using ValdaRio.Audio;
-using ValdaRio.Network;
 using ValdaRio.Forms;
 using ValdaRio.Properties;
 using ValdaRio.Framework.SDK;
-using ValdaRio.Framework.Service;
-using ValdaRio.Framework.Util;
 
 namespace PluginHost
 {

@@ -2,6 +2,7 @@ using Ionic.Zip;
 using ValdaRio.Framework.SDK;
 using ValdaRio.Framework.Utils;
 using ValdaRio.Forms;
+using ValdaRio.Framework;
 using System;
 using System.ComponentModel;
 using System.Drawing;
@@ -140,7 +141,7 @@ namespace PluginHost
 		{
 			try
 			{
-				string address = string.Format("http://plugins.example/plugin/DownloadVersion.aspx?pluginid={0}", this.plugin.PluginId);
+				string address = PluginConfig.Load().ServiceUrl(string.Format("http://plugins.example/plugin/DownloadVersion.aspx?pluginid={0}", this.plugin.PluginId));
 				WebClient webClient = new WebClient();
 				webClient.DownloadFileAsync(new Uri(address), Path.Combine(this.TmpPath, this.TmpFile), this);
 				webClient.DownloadFileCompleted += new AsyncCompletedEventHandler(this.Wc_DownloadFileCompleted);

@@ -23,8 +23,8 @@ namespace QuestionBank
                 Questions.Add(new Question()
                 {
                     QueType = parts[2],
-                    QueName = parts[0],
-                    QueId = int.Parse(parts[1])
+                    QueName = parts[1],
+                    QueId = int.Parse(parts[0])
                 });
             });
         }

@@ -43,8 +43,8 @@ namespace ExclusionScoring {
         private int ToNonExcluded() {
             // Both iterators only move forward. An unstarted exclusion reports -1, so the first
             // pass always advances it up to doc.
-            int excludedDoc = exclusion.DocID();
-            int doc = scorer.DocID();
+            int excludedDoc = exclusion.DocID;
+            int doc = scorer.DocID;
             while (true) {
                 if (doc < excludedDoc) {
                     return doc;
@@ -69,15 +69,29 @@ namespace ExclusionScoring {
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public override int DocID() {
-            return currentDoc;
+        public override int DocID {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get {
+                return currentDoc;
+            }
+        }
+
+        public override int Freq {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get {
+                return scorer.Freq;
+            }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override float Score() {
+        public override long GetCost() {
+            return scorer.GetCost();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public override float GetScore() {
             // Valid only while positioned on a hit; after exhaustion the scorer field is null.
-            return scorer.Score();
+            return scorer.GetScore();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

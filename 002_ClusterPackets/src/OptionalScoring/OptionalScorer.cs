@@ -27,19 +27,33 @@ namespace OptionalScoring {
             return required.Advance(target);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public override int DocID() {
-            return required.DocID();
+        public override int DocID {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get {
+                return required.DocID;
+            }
+        }
+
+        public override int Freq {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get {
+                return required.Freq;
+            }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override float Score() {
-            int doc = required.DocID();
-            float score = required.Score();
+        public override long GetCost() {
+            return required.GetCost();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public override float GetScore() {
+            int doc = required.DocID;
+            float score = required.GetScore();
             if (optional == null) {
                 return score;
             }
-            int optionalDoc = optional.DocID();
+            int optionalDoc = optional.DocID;
             // The optional scorer is moved only when behind, so repeated Score calls on one
             // document do not skip it. Once exhausted it is dropped for good.
             if (optionalDoc < doc && (optionalDoc = optional.Advance(doc)) == Lucene.Net.Search.DocIdSetIterator.NO_MORE_DOCS) {
@@ -49,7 +63,7 @@ namespace OptionalScoring {
             if (optionalDoc != doc) {
                 return score;
             }
-            return score + optional.Score();
+            return score + optional.GetScore();
         }
     }
 }

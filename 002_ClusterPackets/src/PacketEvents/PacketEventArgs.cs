@@ -1,14 +1,12 @@
 namespace PacketEvents {
   using System;
-  using iMK7u4yJgVXuxWFFCKQ;
   using ValdaRio.Framework;
-  using Ii93R2yFgWu9cR9GvpE;
   using System.Runtime.CompilerServices;
   
   // 包接收事件参数
   internal class PacketEventArgs<I, O>: EventArgs
-      where I: ConnectionSender
-      where O: OutboundMessage {
+      where I: class
+      where O: class {
     /// <summary>
     /// Holds the user with one inbound and one outbound packet. The setters are private, so all
     /// three values are fixed by the constructor.

@@ -129,12 +129,12 @@ namespace App.ClusterMembers
                 case 8:
                 case 9:
                 case 11:
-                    this.listMembers.ListViewItemSorter = new ListViewSort(e.Column, this.listMembers.Columns[e.Column].Tag, SortType._Int32); break;
+                    this.listMembers.ListViewItemSorter = new ListViewSort(e.Column, this.listMembers.Columns[e.Column].Tag, SortType.Numeric); break;
                 case 4:
                 case 6:
-                    this.listMembers.ListViewItemSorter = new ListViewSort(e.Column, this.listMembers.Columns[e.Column].Tag, SortType._DateTime); break;
+                    this.listMembers.ListViewItemSorter = new ListViewSort(e.Column, this.listMembers.Columns[e.Column].Tag, SortType.DateTime); break;
                 default:
-                    this.listMembers.ListViewItemSorter = new ListViewSort(e.Column, this.listMembers.Columns[e.Column].Tag, SortType._String); break;
+                    this.listMembers.ListViewItemSorter = new ListViewSort(e.Column, this.listMembers.Columns[e.Column].Tag, SortType.String); break;
             }
             this.listMembers.Sort();
         }

@@ -1,5 +1,6 @@
 namespace ValdaRio.Forms
 {
+    using ValdaRio.Framework;
     using ValdaRio.Framework.SDK;
     using ValdaRio.Framework.Utils;
 
@@ -37,14 +38,14 @@ namespace ValdaRio.Forms
         {
             Icon = new Icon(new MemoryStream(Convert.FromBase64String(SoftOEM.Instance.ICON)));
             wbMain.ObjectForScripting = this;
-            wbMain.Navigate(@"http://market.example/plugins");
+            wbMain.Navigate(PluginConfig.Load().ServiceUrl(@"http://market.example/plugins"));
         }
 
         public void Download(int PluginId, int FileId)
         {
             try
             {
-                string text = Encoding.UTF8.GetString(new HttpWebClient().DownloadData(string.Format("http://market.example/api/downloadFileById/{0}", PluginId)));
+                string text = Encoding.UTF8.GetString(new HttpWebClient().DownloadData(PluginConfig.Load().ServiceUrl(string.Format("http://market.example/api/downloadFileById/{0}", PluginId))));
                 if (text != null)
                 {
                     UserPluginFile userPluginFile = new JavaScriptSerializer().Deserialize<UserPluginFile>(text);
@@ -57,7 +58,7 @@ namespace ValdaRio.Forms
                         }
                         WebClient webClient2 = new WebClient();
                         webClient2.DownloadFileCompleted += new AsyncCompletedEventHandler(OnDownloadCompleted);
-                        Uri address = new Uri(string.Format("http://market.example/ReleaseFiles/Plugins/{0}", FileId));
+                        Uri address = new Uri(PluginConfig.Load().ServiceUrl(string.Format("http://market.example/ReleaseFiles/Plugins/{0}", FileId)));
                         webClient2.DownloadFileAsync(address, text2, text2);
                         return;
                     }
@@ -74,7 +75,7 @@ namespace ValdaRio.Forms
         {
             try
             {
-                string text = Encoding.UTF8.GetString(new HttpWebClient().DownloadData(string.Format("http://market.example/api/downloadFileById/{0}", id)));
+                string text = Encoding.UTF8.GetString(new HttpWebClient().DownloadData(PluginConfig.Load().ServiceUrl(string.Format("http://market.example/api/downloadFileById/{0}", id))));
                 if (text != null)
                 {
                     UserPluginFile userPluginFile = new JavaScriptSerializer().Deserialize<UserPluginFile>(text);
@@ -87,7 +88,7 @@ namespace ValdaRio.Forms
                         }
                         WebClient webClient2 = new WebClient();
                         webClient2.DownloadFileCompleted += new AsyncCompletedEventHandler(OnDownloadCompleted);
-                        Uri address = new Uri(string.Format("http://market.example/ReleaseFiles/Plugins/{0}", id));
+                        Uri address = new Uri(PluginConfig.Load().ServiceUrl(string.Format("http://market.example/ReleaseFiles/Plugins/{0}", id)));
                         webClient2.DownloadFileAsync(address, text2, text2);
                         return;
                     }

@@ -1,0 +1,84 @@
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using ValdaRio.Forms;
+using ValdaRio.Framework;
+using ValdaRio.Framework.Utils;
+using Xunit;
+
+namespace PluginHost.Tests
+{
+	public class ScreensTests
+	{
+		private static PluginConfig ServiceConfig()
+		{
+			PluginConfig config = new PluginConfig { ServiceHost = Host.WebServices() };
+			config.AdminQQs.AddRange(new uint[] { 10002, 10003 });
+			config.Save();
+			return config;
+		}
+
+		[Fact]
+		public void NoticeForwardReachesEveryAdminOnce()
+		{
+			QQClient client = QQClientTests.NewClient(ServiceConfig());
+			using (MainForm form = Host.Open(client))
+			{
+				Host.Call(form, "ForwardNewMessages");
+				Host.Call(form, "ForwardNewMessages");
+				Assert.Equal(new uint[] { 10002, 10003 }, client.Network.Sent.Select(s => uint.Parse(s.Split(' ')[2])));
+			}
+		}
+
+		[Fact]
+		public void UpdateCheckOpensTheUpdateOnlyForANewerRelease()
+		{
+			QQClient client = QQClientTests.NewClient(ServiceConfig());
+			using (MainForm form = Host.Open(client))
+			{
+				TestPlugin newer = new TestPlugin(1001) { FileName = "Newer.dll" };
+				TestPlugin current = new TestPlugin(1002) { FileName = "Current.dll" };
+				Host.LoadedPlugins(form).AddRange(new[] { newer, current });
+				Host.Call(form, "CheckPluginUpdates");
+				Assert.True(Host.Pump(() => File.Exists(Util.MapFile("Temp1/Newer.dll"))));
+				Assert.False(File.Exists(Util.MapFile("Temp1/Current.dll")));
+			}
+		}
+
+		[Fact]
+		public void MarketDownloadPutsTheFileInPluginsDownload()
+		{
+			ServiceConfig();
+			string file = Util.MapFile("plugins/Download/hello.txt");
+			File.Delete(file);
+			using (FormPlugins market = new FormPlugins())
+			{
+				market.Download(1, 1);
+				Assert.True(Host.Pump(() => File.Exists(file)));
+			}
+		}
+
+		[Fact]
+		public void ClusterInfoFormListsTheGroupsMembers()
+		{
+			QQClient client = QQClientTests.NewClient();
+			Assert.True(client.Login());
+			using (ClusterInfoForm info = new ClusterInfoForm(client, 20001))
+			{
+				info.Show();
+				Assert.Equal(new[] { "10001", "10002", "10003" }, Host.Field<ListView>(info, "listMembers").Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text));
+			}
+		}
+
+		[Fact]
+		public void SubmitFormRefusesAnEmptyTitle()
+		{
+			using (SubmitForm submit = new SubmitForm(null, null))
+			{
+				var shown = Host.DismissMessageBoxes();
+				Host.Call(submit, "SubmitButton_Click", null, System.EventArgs.Empty);
+				Assert.Equal(new[] { StringTable.Get(4358) }, shown);
+			}
+		}
+	}
+}
