@@ -66,6 +66,7 @@ namespace PluginHost.Tests
 			using (ClusterInfoForm info = new ClusterInfoForm(client, 20001))
 			{
 				info.Show();
+				Host.Pump(() => Host.Field<ListView>(info, "listMembers").Items.Count > 0);
 				Assert.Equal(new[] { "10001", "10002", "10003" }, Host.Field<ListView>(info, "listMembers").Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text));
 			}
 		}

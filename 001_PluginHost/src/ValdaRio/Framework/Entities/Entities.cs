@@ -16,6 +16,13 @@ namespace ValdaRio.Framework.Entities
 		Hidden
 	}
 
+	public enum Gender
+	{
+		Unknown,
+		Male,
+		Female
+	}
+
 	public class Cluster
 	{
 		public uint ExternalId { get; set; }
@@ -72,7 +79,7 @@ namespace ValdaRio.Framework.Entities
 
 		public int? Points { get; set; }
 
-		public string Gender { get; set; }
+		public Gender Gender { get; set; }
 
 		public int QAge { get; set; }
 
