@@ -58,7 +58,7 @@ namespace ValdaRio.Framework
 				return false;
 			}
 			User.LoginTime = DateTime.Now;
-			User.LoginStatus = LoginStatus.Online;
+			User.LoginStatus = LoginStatus.Login;
 			Raise(new LicenceQQEventArgs { Message = Network.AskLicence(User.QQ) });
 			Raise(new LoginStatusChangedQQEventArgs { Status = User.LoginStatus });
 			Raise(new LoginSuccessedQQEventArgs());

@@ -10,8 +10,7 @@ namespace ValdaRio.Framework
 	public enum LoginStatus
 	{
 		Offline,
-		Login,
-		Online
+		Login
 	}
 
 	public class QQUser
