@@ -113,5 +113,10 @@ namespace ValdaRio.Framework.Entities
 		/// The host's list row of this friend.
 		/// </summary>
 		public object Tag { get; set; }
+
+		public override string ToString()
+		{
+			return string.Format("{0}({1})", NickName, QQ);
+		}
 	}
 }
