@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using Dapper;
 using ValdaRio.Framework;
 using ValdaRio.Framework.Entities;
 using ValdaRio.Framework.SDK;
@@ -17,24 +18,32 @@ using Xunit;
 namespace PluginHost.Tests
 {
 	/// <summary>
-	/// The plugin the host tests load: it answers every group message in the group.
+	/// The plugin the host tests load from its file: it answers every group message in the group
+	/// and keeps keep.png in the image cache. Its id and author are read from the application
+	/// domain, so every loaded copy of the assembly gives the same.
 	/// </summary>
 	public class TestPlugin : Plugin
 	{
-		private readonly int pluginId;
-
-		public TestPlugin() : this(0)
+		public static int Id
 		{
+			get { return (int?)AppDomain.CurrentDomain.GetData("TestPlugin.Id") ?? 0; }
+			set { AppDomain.CurrentDomain.SetData("TestPlugin.Id", value); }
 		}
 
-		public TestPlugin(int pluginId)
+		public static string AuthorName
 		{
-			this.pluginId = pluginId;
+			get { return (string)AppDomain.CurrentDomain.GetData("TestPlugin.Author"); }
+			set { AppDomain.CurrentDomain.SetData("TestPlugin.Author", value); }
 		}
 
-		public override int PluginId => pluginId;
+		public override int PluginId => Id;
 
-		public override string Author => "Tests";
+		public override string Author => AuthorName;
+
+		public override List<string> DeleteImage()
+		{
+			return new List<string> { "keep.png" };
+		}
 
 		public override void OnReceiveClusterIM(object sender, ReceiveClusterIMQQEventArgs e)
 		{
@@ -55,11 +64,11 @@ namespace PluginHost.Tests
 		}
 
 		/// <summary>
-		/// Runs the message loop until the condition holds or 10 seconds pass.
+		/// Runs the message loop until the condition holds or the seconds pass.
 		/// </summary>
-		public static bool Pump(Func<bool> until)
+		public static bool Pump(Func<bool> until, double seconds = 10)
 		{
-			DateTime end = DateTime.Now.AddSeconds(10);
+			DateTime end = DateTime.Now.AddSeconds(seconds);
 			while (!until() && DateTime.Now < end)
 			{
 				Application.DoEvents();
@@ -69,14 +78,61 @@ namespace PluginHost.Tests
 		}
 
 		/// <summary>
-		/// The main window as the program opens it, signed in to the stand-in account.
+		/// The main window as the program opens it, signed in to the stand-in account, with the
+		/// test plugin's file in Plugins (id 0, by the given author or the product's own).
 		/// </summary>
-		public static MainForm Open(QQClient client)
+		public static MainForm Open(QQClient client, string author = null)
 		{
+			File.Copy(typeof(TestPlugin).Assembly.Location, Path.Combine(Util.MapPath("Plugins", true), "TestPlugin.dll"), true);
+			TestPlugin.Id = 0;
+			TestPlugin.AuthorName = author ?? SoftOEM.Instance.Author;
 			MainForm form = Program.CreateMainForm(client, TextReader.Null);
 			form.Show();
 			Assert.True(Pump(() => Field<ListView>(form, "clusterList").Items.Count > 0));
 			return form;
+		}
+
+		/// <summary>
+		/// A client whose settings, read back from the settings file, start the test plugin.
+		/// </summary>
+		public static QQClient StartingThePlugin(PluginConfig config = null)
+		{
+			config = config ?? new PluginConfig();
+			config.plugins.Add("TestPlugin.dll");
+			config.Save();
+			return QQClientTests.NewClient(PluginConfig.Load());
+		}
+
+		/// <summary>
+		/// Runs the action on a new points database file.
+		/// </summary>
+		public static void OnNewDatabase(Action action)
+		{
+			string saved = ValdaRioDb.DataSource;
+			ValdaRioDb.DataSource = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".db");
+			try
+			{
+				action();
+			}
+			finally
+			{
+				File.Delete(ValdaRioDb.DataSource);
+				ValdaRioDb.DataSource = saved;
+			}
+		}
+
+		/// <summary>
+		/// Waits until the client has sent the line; plugins get their events on other threads.
+		/// </summary>
+		public static bool PumpUntilSent(QQClient client, string line)
+		{
+			return Pump(() =>
+			{
+				lock (client.Network.Sent)
+				{
+					return client.Network.Sent.Contains(line);
+				}
+			});
 		}
 
 		public static List<Plugin> LoadedPlugins(MainForm form)
@@ -103,24 +159,49 @@ namespace PluginHost.Tests
 		}
 
 		/// <summary>
-		/// Closes each message box as it opens and keeps its text.
+		/// Runs the action while each window that opens meanwhile is handed to answer.
 		/// </summary>
-		public static List<string> DismissMessageBoxes()
+		public static void Answering(Action<Form> answer, Action action)
 		{
-			List<string> texts = new List<string>();
 			System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
 			timer.Tick += delegate
 			{
 				foreach (Form open in new List<Form>(Application.OpenForms.Cast<Form>()))
 				{
-					if (open.GetType().Name.Contains("MessageBox"))
-					{
-						texts.Add((string)open.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(open) ?? open.Text);
-						open.Close();
-					}
+					answer(open);
 				}
 			};
 			timer.Start();
+			try
+			{
+				action();
+			}
+			finally
+			{
+				timer.Dispose();
+			}
+		}
+
+		/// <summary>
+		/// Runs the action while each message box that opens is answered with the result, each
+		/// file dialog with the file; gives the message boxes' texts.
+		/// </summary>
+		public static List<string> AnsweringMessageBoxes(DialogResult result, Action action, string file = null)
+		{
+			List<string> texts = new List<string>();
+			Answering(open =>
+			{
+				if (open.GetType().Name.Contains("MessageBox"))
+				{
+					texts.Add((string)open.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(open) ?? open.Text);
+					open.DialogResult = result;
+				}
+				else if (open.GetType().GetField("owner", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(open) is FileDialog dialog)
+				{
+					((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog)).Text = file;
+					((Button)typeof(FileDialog).GetField("openSaveButton", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog)).PerformClick();
+				}
+			}, action);
 			return texts;
 		}
 	}

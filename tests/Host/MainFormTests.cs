@@ -1,9 +1,7 @@
-using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using QuestionBank;
 using ValdaRio.Framework;
-using ValdaRio.Framework.Utils;
 using Xunit;
 
 namespace PluginHost.Tests
@@ -11,36 +9,41 @@ namespace PluginHost.Tests
 	public class MainFormTests
 	{
 		[Fact]
-		public void ListsFriendsGroupsAndPluginsAfterSignIn()
-		{
-			string plugin = Path.Combine(Util.MapPath("Plugins", true), "TestPlugin.dll");
-			File.Copy(typeof(TestPlugin).Assembly.Location, plugin, true);
-			try
-			{
-				using (MainForm form = Host.Open(QQClientTests.NewClient()))
-				{
-					Assert.Equal(new[] { "10002", "10003" }, Host.Field<ListView>(form, "friendList").Items.Cast<ListViewItem>().Select(i => i.Text));
-					Assert.Equal("20001", Host.Field<ListView>(form, "clusterList").Items[0].Text);
-					Assert.Contains(Host.Field<ListView>(form, "pluginList").Items.Cast<ListViewItem>(), i => i.Text == "TestPlugin");
-				}
-			}
-			finally
-			{
-				File.Delete(plugin);
-			}
-		}
-
-		[Fact]
-		public void GroupMessageReachesALoadedPlugin()
+		public void ListsFriendsGroupsAndPluginsAfterSignInOnce()
 		{
 			QQClient client = QQClientTests.NewClient();
 			using (MainForm form = Host.Open(client))
 			{
-				TestPlugin plugin = new TestPlugin();
-				plugin.InitQQClient(client);
-				Host.LoadedPlugins(form).Add(plugin);
+				// Minimising to the tray and restoring make the window's handle again.
+				form.ShowInTaskbar = false;
+				form.ShowInTaskbar = true;
+				Host.Pump(() => false, 0.5);
+				Assert.Equal(new[] { "10002", "10003" }, Host.Field<ListView>(form, "friendList").Items.Cast<ListViewItem>().Select(i => i.Text));
+				Assert.Equal(new[] { "20001" }, Host.Field<ListView>(form, "clusterList").Items.Cast<ListViewItem>().Select(i => i.Text));
+				Assert.Contains(Host.Field<ListView>(form, "pluginList").Items.Cast<ListViewItem>(), i => i.Text == "TestPlugin");
+			}
+		}
+
+		[Fact]
+		public void GroupMessageReachesAPluginStartedAtStart()
+		{
+			QQClient client = Host.StartingThePlugin();
+			using (MainForm form = Host.Open(client))
+			{
 				client.Network.Deliver("group 20001 10003 hello");
-				Assert.True(Host.Pump(() => client.Network.Sent.Contains("-> group 20001 plugin got hello")));
+				Assert.True(Host.PumpUntilSent(client, "-> group 20001 plugin got hello"));
+				Assert.Equal(new[] { "TestPlugin.dll" }, PluginConfig.Load().plugins);
+			}
+		}
+
+		[Fact]
+		public void PluginByAnotherAuthorIsNotStartedWithinADayOfSignIn()
+		{
+			QQClient client = Host.StartingThePlugin();
+			using (MainForm form = Host.Open(client, "Tests"))
+			{
+				Assert.Contains(Host.Field<ListView>(form, "pluginList").Items.Cast<ListViewItem>(), i => i.Text == "TestPlugin");
+				Assert.Empty(Host.LoadedPlugins(form));
 			}
 		}
 

@@ -1,5 +1,7 @@
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Windows.Forms;
 using ValdaRio.Forms;
 using ValdaRio.Framework;
@@ -33,15 +35,48 @@ namespace PluginHost.Tests
 		[Fact]
 		public void UpdateCheckOpensTheUpdateOnlyForANewerRelease()
 		{
-			QQClient client = QQClientTests.NewClient(ServiceConfig());
+			QQClient client = Host.StartingThePlugin(ServiceConfig());
 			using (MainForm form = Host.Open(client))
 			{
-				TestPlugin newer = new TestPlugin(1001) { FileName = "Newer.dll" };
-				TestPlugin current = new TestPlugin(1002) { FileName = "Current.dll" };
-				Host.LoadedPlugins(form).AddRange(new[] { newer, current });
+				string update = Util.MapFile("Temp1/TestPlugin.dll");
+				File.Delete(update);
+				TestPlugin.Id = 1002;
 				Host.Call(form, "CheckPluginUpdates");
-				Assert.True(Host.Pump(() => File.Exists(Util.MapFile("Temp1/Newer.dll"))));
-				Assert.False(File.Exists(Util.MapFile("Temp1/Current.dll")));
+				Application.DoEvents();
+				Assert.False(File.Exists(update));
+				TestPlugin.Id = 1001;
+				Host.Call(form, "CheckPluginUpdates");
+				Assert.True(Host.Pump(() => File.Exists(update)));
+			}
+		}
+
+		// Takes the update download's connection and never answers it.
+		private static readonly TcpListener silentServer = new TcpListener(IPAddress.Loopback, 0);
+
+		[Fact]
+		public void UpdateWindowClosesOnCancel()
+		{
+			QQClient client = Host.StartingThePlugin(ServiceConfig());
+			using (MainForm form = Host.Open(client))
+			{
+				silentServer.Start();
+				PluginConfig settings = PluginConfig.Load();
+				settings.ServiceHost = "http://127.0.0.1:" + ((IPEndPoint)silentServer.LocalEndpoint).Port;
+				settings.Save();
+				TestPlugin.Id = 1001;
+				bool cancelled = false;
+				Host.Answering(open =>
+				{
+					if (open is UpdateForm && !cancelled)
+					{
+						cancelled = true;
+						Host.Field<Button>(open, "btnCancel").PerformClick();
+					}
+				}, () =>
+				{
+					Host.Call(form, "CheckPluginUpdates");
+					Assert.True(Host.Pump(() => cancelled && !Application.OpenForms.OfType<UpdateForm>().Any(f => f.Visible)));
+				});
 			}
 		}
 
@@ -76,8 +111,7 @@ namespace PluginHost.Tests
 		{
 			using (SubmitForm submit = new SubmitForm(null, null))
 			{
-				var shown = Host.DismissMessageBoxes();
-				Host.Call(submit, "SubmitButton_Click", null, System.EventArgs.Empty);
+				var shown = Host.AnsweringMessageBoxes(DialogResult.OK, () => Host.Call(submit, "SubmitButton_Click", null, System.EventArgs.Empty));
 				Assert.Equal(new[] { StringTable.Get(4358) }, shown);
 			}
 		}

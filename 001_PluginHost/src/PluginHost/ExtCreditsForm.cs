@@ -145,7 +145,7 @@ namespace PluginHost
 			});
 			this.sourceComboBox.Location = new System.Drawing.Point(12, 23);
 			this.sourceComboBox.Name = StringTable.Get(5546);
-			this.sourceComboBox.Size = new System.Drawing.Size(170, 20);
+			this.sourceComboBox.Size = new System.Drawing.Size(125, 20);
 			this.sourceComboBox.TabIndex = 0;
 			this.copyButton.Location = new System.Drawing.Point(82, 52);
 			this.copyButton.Name = StringTable.Get(5555);
@@ -169,9 +169,9 @@ namespace PluginHost
 				StringTable.Get(5523),
 				StringTable.Get(5530)
 			});
-			this.targetComboBox.Location = new System.Drawing.Point(12, 23);
+			this.targetComboBox.Location = new System.Drawing.Point(143, 23);
 			this.targetComboBox.Name = StringTable.Get(5579);
-			this.targetComboBox.Size = new System.Drawing.Size(170, 20);
+			this.targetComboBox.Size = new System.Drawing.Size(125, 20);
 			this.targetComboBox.TabIndex = 0;
 			this.copyGroupBox.Controls.Add(this.targetComboBox);
 			this.copyGroupBox.Controls.Add(this.copyButton);

@@ -269,7 +269,7 @@ namespace PluginHost
 					Version version;
 					if (release != null && Version.TryParse(release.Ver, out version) && version > plugin.GetType().Assembly.GetName().Version)
 					{
-						BeginInvoke(new ThreadStart(() => new UpdateForm(plugin, version).Show()));
+						BeginInvoke(new ThreadStart(() => new UpdateForm(plugin, version).ShowDialog()));
 					}
 				}
 				catch (Exception ex)

@@ -201,6 +201,7 @@ namespace PluginHost
 						if (plugin.Start())
 						{
 							item2.SubItems[1].Text = "运行";
+							item2.SubItems[3].Text = Crypto.Decrypt("O/fdxsNK+EB9wKoOAkTX+C1Vx9LIbJ41Y8UEWDsaaYEkF9V+", DefaultKeys.LicenseKey);
 							Log("插件[{0}]启动{1}", plugin, plugin.sdk != null ? "(SDK)" : "(非SDK)");
 						}
 						else

@@ -1,7 +1,7 @@
 /*
  * The start: reads the settings, takes the account from the arguments "QQ md5hex" (the restart
  * path starts the program that way) or else the saved account marked AutoLogin, signs it in
- * through the chat network once the main window has its handle, and runs the main window.
+ * through the chat network once the main window first has its handle, and runs the main window.
  */
 using System;
 using System.IO;
@@ -16,14 +16,17 @@ namespace PluginHost
 	internal static class Program
 	{
 		/// <summary>
-		/// The main window on the client, which signs in once the window has its handle (before
+		/// The main window on the client, which signs in once the window first has its handle (before
 		/// Load lists the plugins) and then delivers the events typed on input.
 		/// </summary>
 		internal static MainForm CreateMainForm(QQClient client, TextReader input)
 		{
 			MainForm form = new MainForm(client, new SkinH_Net());
-			form.HandleCreated += delegate
+			EventHandler signIn = null;
+			signIn = delegate
 			{
+				// The handle is made again when ShowInTaskbar changes; sign in only the first time.
+				form.HandleCreated -= signIn;
 				if (!client.Login())
 				{
 					Console.WriteLine("sign-in refused for {0}", client.User.QQ);
@@ -31,6 +34,7 @@ namespace PluginHost
 				}
 				client.Network.Listen(input);
 			};
+			form.HandleCreated += signIn;
 			return form;
 		}
 

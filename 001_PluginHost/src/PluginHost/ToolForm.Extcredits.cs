@@ -132,7 +132,7 @@ namespace PluginHost
 			// records to keep.
 			_client.User.Clusters.ForEach(x => idList.Add((long)x.ExternalId));
 			
-			long count = Dapper.ValdaRioDb.GetExtcreditsCount(idList);
+			long count = Dapper.ValdaRioDb.GetExtcreditsCount(idList, true);
 			
 			if (count == 0)
 			{
@@ -143,7 +143,7 @@ namespace PluginHost
 			var yon = MessageBox.Show(string.Format("总共有 {0} 条记录可以清理，确定开始清理吗？", count), "提示", MessageBoxButtons.OKCancel);
 			if (yon == DialogResult.OK)
 			{
-				count = Dapper.ValdaRioDb.DeleteExtcredits(idList);
+				count = Dapper.ValdaRioDb.DeleteExtcredits(idList, true);
 				var result = MessageBox.Show(string.Format("共清理了 {0} 条记录。", count));
 			}
 			

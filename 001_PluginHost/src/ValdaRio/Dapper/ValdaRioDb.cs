@@ -54,18 +54,18 @@ namespace Dapper
 				return connection.ExecuteScalar<long>("SELECT COUNT(*) FROM Extcredits");
 		}
 
-		/// <summary>Number of point records of the given groups.</summary>
-		public static long GetExtcreditsCount(List<long> eids)
+		/// <summary>Number of point records of the given groups (with <paramref name="outside"/>, of all other groups).</summary>
+		public static long GetExtcreditsCount(List<long> eids, bool outside = false)
 		{
 			using (var connection = Open())
-				return connection.ExecuteScalar<long>("SELECT COUNT(*) FROM Extcredits WHERE ExternalId IN @eids", new { eids });
+				return connection.ExecuteScalar<long>("SELECT COUNT(*) FROM Extcredits WHERE ExternalId " + (outside ? "NOT IN" : "IN") + " @eids", new { eids });
 		}
 
-		/// <summary>Deletes the point records of the given groups and returns how many went.</summary>
-		public static int DeleteExtcredits(List<long> eids)
+		/// <summary>Deletes the point records of the given groups (with <paramref name="outside"/>, of all other groups) and returns how many went.</summary>
+		public static int DeleteExtcredits(List<long> eids, bool outside = false)
 		{
 			using (var connection = Open())
-				return connection.Execute("DELETE FROM Extcredits WHERE ExternalId IN @eids", new { eids });
+				return connection.Execute("DELETE FROM Extcredits WHERE ExternalId " + (outside ? "NOT IN" : "IN") + " @eids", new { eids });
 		}
 
 		/// <summary>
