@@ -88,9 +88,23 @@ namespace PluginHost.Tests
 			File.Delete(file);
 			using (FormPlugins market = new FormPlugins())
 			{
-				market.Download(1, 1);
-				Assert.True(Host.Pump(() => File.Exists(file)));
+				// The download ends with a message box, which is answered here so that no later
+				// test meets it.
+				bool completed = false;
+				Host.Answering(open =>
+				{
+					if (open.GetType().Name.Contains("MessageBox"))
+					{
+						completed = true;
+						open.DialogResult = DialogResult.OK;
+					}
+				}, () =>
+				{
+					market.Download(1, 1);
+					Assert.True(Host.Pump(() => completed));
+				});
 			}
+			Assert.True(File.Exists(file));
 		}
 
 		[Fact]
