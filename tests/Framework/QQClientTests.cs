@@ -20,7 +20,7 @@ namespace PluginHost.Tests
 			return new QQClient(config ?? new PluginConfig(), new QQUser(10001, System.Security.Cryptography.MD5.Create().ComputeHash(System.Text.Encoding.ASCII.GetBytes("robot"))), network);
 		}
 
-		private static QQClient SignedIn(PluginConfig config = null)
+		internal static QQClient SignedIn(PluginConfig config = null)
 		{
 			QQClient client = NewClient(config);
 			Assert.True(client.Login());

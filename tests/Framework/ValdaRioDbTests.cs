@@ -2,9 +2,7 @@
  * Tests of the local points database (Dapper.ValdaRioDb) on a temporary SQLite file: points are
  * credited, copied, cleared, paged and deleted the way the host's forms and pay handler do it.
  */
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Dapper;
 using Xunit;
@@ -16,9 +14,7 @@ namespace PluginHost.Tests
         [Fact]
         public void CreditsCopiesClearsPagesAndDeletesPoints()
         {
-            string saved = ValdaRioDb.DataSource;
-            ValdaRioDb.DataSource = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".db");
-            try
+            Host.OnNewDatabase(() =>
             {
                 Assert.Equal(5, ValdaRioDb.UpdateExtcredits(10001, 3, 5));
                 Assert.Equal(12, ValdaRioDb.UpdateExtcredits(10001, 3, 7));
@@ -36,12 +32,7 @@ namespace PluginHost.Tests
                 Assert.Equal(2, ValdaRioDb.DeleteExtcredits(eids));
                 Assert.Equal(0, ValdaRioDb.GetExtcreditsCount());
                 Assert.Null(ValdaRioDb.GetValdaRioMessage());
-            }
-            finally
-            {
-                File.Delete(ValdaRioDb.DataSource);
-                ValdaRioDb.DataSource = saved;
-            }
+            });
         }
     }
 }

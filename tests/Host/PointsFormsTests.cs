@@ -1,4 +1,4 @@
-using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using Dapper;
@@ -23,16 +23,9 @@ namespace PluginHost.Tests
 			}
 		}
 
-		private static QQClient SignedIn()
+		private static List<Extcredits> Records()
 		{
-			QQClient client = QQClientTests.NewClient();
-			Assert.True(client.Login());
-			return client;
-		}
-
-		private static long[] Groups()
-		{
-			return ValdaRioDb.GetExtcreditsPage("Id", "asc", 1, 100).Select(r => r.ExternalId).ToArray();
+			return ValdaRioDb.GetExtcreditsPage("Id", "asc", 1, 100);
 		}
 
 		[Fact]
@@ -41,7 +34,7 @@ namespace PluginHost.Tests
 			Host.OnNewDatabase(() =>
 			{
 				AddRecords();
-				using (ExtCreditsForm admin = new ExtCreditsForm(SignedIn()))
+				using (ExtCreditsForm admin = new ExtCreditsForm(QQClientTests.SignedIn()))
 				{
 					admin.Show();
 					ComboBox source = Host.Field<ComboBox>(admin, "sourceComboBox");
@@ -57,7 +50,7 @@ namespace PluginHost.Tests
 						Host.Field<Button>(admin, "copyButton").PerformClick();
 					});
 				}
-				Assert.Equal(new[] { "5:0:5", "6:0:6", "9:0:9", "1:0:1" }, ValdaRioDb.GetExtcreditsPage("Id", "asc", 1, 100).Select(r => r.Extcredits3 + ":" + r.Extcredits4 + ":" + r.Extcredits5));
+				Assert.Equal(new[] { "5:0:5", "6:0:6", "9:0:9", "1:0:1" }, Records().Select(r => r.Extcredits3 + ":" + r.Extcredits4 + ":" + r.Extcredits5));
 			});
 		}
 
@@ -67,12 +60,12 @@ namespace PluginHost.Tests
 			Host.OnNewDatabase(() =>
 			{
 				AddRecords();
-				using (ExtcreditsForm viewer = new ExtcreditsForm(SignedIn()))
+				using (ExtcreditsForm viewer = new ExtcreditsForm(QQClientTests.SignedIn()))
 				{
 					viewer.Show();
 					Assert.Contains("2", Host.AnsweringMessageBoxes(DialogResult.OK, () => Host.Field<Button>(viewer, "_deleteButton").PerformClick())[0]);
 				}
-				Assert.Equal(new long[] { 20001, 20001 }, Groups());
+				Assert.Equal(new long[] { 20001, 20001 }, Records().Select(r => r.ExternalId));
 			});
 		}
 
@@ -82,12 +75,12 @@ namespace PluginHost.Tests
 			Host.OnNewDatabase(() =>
 			{
 				AddRecords();
-				using (ExtcreditsViewer.ExtcreditsForm viewer = new ExtcreditsViewer.ExtcreditsForm(SignedIn()))
+				using (ExtcreditsViewer.ExtcreditsForm viewer = new ExtcreditsViewer.ExtcreditsForm(QQClientTests.SignedIn()))
 				{
 					viewer.Show();
 					Host.AnsweringMessageBoxes(DialogResult.OK, () => Host.Field<Button>(viewer, "button1").PerformClick());
 				}
-				Assert.Equal(new long[] { 30001, 0 }, Groups());
+				Assert.Equal(new long[] { 30001, 0 }, Records().Select(r => r.ExternalId));
 			});
 		}
 	}

@@ -110,8 +110,7 @@ namespace PluginHost.Tests
 		[Fact]
 		public void ClusterInfoFormListsTheGroupsMembers()
 		{
-			QQClient client = QQClientTests.NewClient();
-			Assert.True(client.Login());
+			QQClient client = QQClientTests.SignedIn();
 			using (ClusterInfoForm info = new ClusterInfoForm(client, 20001))
 			{
 				info.Show();
