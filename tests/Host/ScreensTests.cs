@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 using System.Windows.Forms;
 using ValdaRio.Forms;
 using ValdaRio.Framework;
@@ -50,33 +51,48 @@ namespace PluginHost.Tests
 			}
 		}
 
-		// Takes the update download's connection and never answers it.
-		private static readonly TcpListener silentServer = new TcpListener(IPAddress.Loopback, 0);
+		// Takes the update download's connection and answers it only after the cancel.
+		private static readonly TcpListener lateServer = new TcpListener(IPAddress.Loopback, 0);
 
 		[Fact]
-		public void UpdateWindowClosesOnCancel()
+		public void UpdateWindowClosesOnCancelAndTheLateDownloadIsStillInstalled()
 		{
 			QQClient client = Host.StartingThePlugin(ServiceConfig());
 			using (MainForm form = Host.Open(client))
 			{
-				silentServer.Start();
+				lateServer.Start();
 				PluginConfig settings = PluginConfig.Load();
-				settings.ServiceHost = "http://127.0.0.1:" + ((IPEndPoint)silentServer.LocalEndpoint).Port;
+				settings.ServiceHost = "http://127.0.0.1:" + ((IPEndPoint)lateServer.LocalEndpoint).Port;
 				settings.Save();
+				string update = Util.MapFile("Temp1/TestPlugin.dll");
+				File.Delete(update);
 				TestPlugin.Id = 1001;
-				bool cancelled = false;
+				Form updateForm = null;
 				Host.Answering(open =>
 				{
-					if (open is UpdateForm && !cancelled)
+					if (open is UpdateForm && updateForm == null)
 					{
-						cancelled = true;
+						updateForm = open;
 						Host.Field<Button>(open, "btnCancel").PerformClick();
 					}
 				}, () =>
 				{
 					Host.Call(form, "CheckPluginUpdates");
-					Assert.True(Host.Pump(() => cancelled && !Application.OpenForms.OfType<UpdateForm>().Any(f => f.Visible)));
+					Assert.True(Host.Pump(() => updateForm != null && !updateForm.Visible && lateServer.Pending()));
 				});
+				using (TcpClient download = lateServer.AcceptTcpClient())
+				using (StreamReader request = new StreamReader(download.GetStream()))
+				{
+					while (request.ReadLine() != "")
+					{
+					}
+					byte[] release = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 7\r\nConnection: close\r\n\r\nrelease");
+					download.GetStream().Write(release, 0, release.Length);
+				}
+				// The download's end runs the window's whole completion handler, which ends with Close.
+				Assert.True(Host.Pump(() => updateForm.IsDisposed));
+				Assert.Equal(DialogResult.OK, updateForm.DialogResult);
+				Assert.Equal("release", File.ReadAllText(update));
 			}
 		}
 

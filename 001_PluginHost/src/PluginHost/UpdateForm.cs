@@ -40,7 +40,7 @@ namespace PluginHost
 		}
 		private void Wc_DownloadProgressChanged(object sender, DownloadProgressChangedEventArgs e)
 		{
-			if (base.InvokeRequired)
+			if (base.InvokeRequired && base.IsHandleCreated)
 			{
 				base.BeginInvoke(new MethodInvoker(delegate
 				{
@@ -52,7 +52,7 @@ namespace PluginHost
 		}
 		private void Wc_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
 		{
-			if (base.InvokeRequired)
+			if (base.InvokeRequired && base.IsHandleCreated)
 			{
 				base.BeginInvoke(new MethodInvoker(delegate
 				{
