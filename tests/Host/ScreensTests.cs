@@ -83,7 +83,7 @@ namespace PluginHost.Tests
 				using (TcpClient download = lateServer.AcceptTcpClient())
 				using (StreamReader request = new StreamReader(download.GetStream()))
 				{
-					while (request.ReadLine() != "")
+					while (!string.IsNullOrEmpty(request.ReadLine()))
 					{
 					}
 					byte[] release = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 7\r\nConnection: close\r\n\r\nrelease");
