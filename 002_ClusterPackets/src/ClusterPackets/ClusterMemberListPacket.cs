@@ -41,8 +41,9 @@ namespace ClusterPackets
             {
 	            // Takes the first cluster whose vD1pPRO0Id() equals ewozMwJ0EP() and keeps the
 	            // members with a null Nick. These are sorted by QQ ascending and cut to 30, so 45
-	            // such members yield the 30 lowest QQ numbers.
-	            List<ClusterMember> members = zQSQwxrPJe().Clusters.FirstOrDefault(c => c.vD1pPRO0Id() == ewozMwJ0EP()).members
+	            // such members yield the 30 lowest QQ numbers. With no such cluster yet, none are
+	            // written.
+	            List<ClusterMember> members = (zQSQwxrPJe().Clusters.FirstOrDefault(c => c.vD1pPRO0Id() == ewozMwJ0EP())?.members ?? new List<ClusterMember>())
 	            	.Where(m => m.Nick == null)
 	                .OrderBy(m => m.QQ)
 	                .Take(30)

@@ -179,8 +179,8 @@ namespace FileTransfer
             // Each request gets its own signal. It is set either on the final upload result or
             // when the connection closes.
             this.SetResponseSignal(new AutoResetEvent(false));
-            // The first server is the first DNS address of the host, on port 443.
-            this.Connect(new IPEndPoint(Dns.GetHostAddresses(CodePageResolver.hsvXyzcINHu(280968))[0], 443));
+            // The first server is the first IPv4 address of the host, on port 443.
+            this.Connect(new IPEndPoint(Array.Find(Dns.GetHostAddresses(CodePageResolver.hsvXyzcINHu(280968)), a => a.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork), 443));
             UploadRequest request = new UploadRequest(this.GetClient());
             request.LiWX4Mnm0de(this.GetSenderId());
             request.LQfX438nsGo(this.GetClientNonce());
@@ -251,6 +251,12 @@ namespace FileTransfer
         private void Connect(IPEndPoint endPoint)
         {
             this.SetServerEndPoint(endPoint);
+            // A connection left on a redirect no longer reports to this session.
+            if (this.connection != null)
+            {
+                this.connection.Irngzq2ZKD -= new System.EventHandler<PacketEventArgs<ConnectionSender, OutboundMessage>>(this.OnPacketReceived);
+                this.connection.I1cBjvgtJ1 -= new System.EventHandler<PacketEventArgs<ConnectionSender, OutboundMessage>>(this.OnConnectionClosed);
+            }
             this.connection = new TcpConnection(this.GetClient(), System.Net.Sockets.AddressFamily.InterNetwork, System.Net.Sockets.SocketType.Stream, System.Net.Sockets.ProtocolType.Tcp);
             this.connection.Irngzq2ZKD += new System.EventHandler<PacketEventArgs<ConnectionSender, OutboundMessage>>(this.OnPacketReceived);
             this.connection.I1cBjvgtJ1 += new System.EventHandler<PacketEventArgs<ConnectionSender, OutboundMessage>>(this.OnConnectionClosed);
@@ -260,8 +266,12 @@ namespace FileTransfer
         #region OnConnectionClosed
         private void OnConnectionClosed(object sender, PacketEventArgs<ConnectionSender, OutboundMessage> e)
         {
-            // A closed connection wakes the waiting caller with a failed result.
-            this.uploadFinished = false;
+            // A closed connection wakes the waiting caller with a failed result, unless the final
+            // result came first.
+            if (this.uploadFinished)
+            {
+                return;
+            }
             this.GetResponseSignal().Set();
         }
         #endregion

@@ -143,6 +143,10 @@ namespace FileTransfer2 {
     // 向服务器提交写入请求等待回应并且通讯
     [MethodImpl(MethodImplOptions.NoInlining)]
     public byte[] DownloadFile(int a) {
+      // A sender made for a missing file has nothing to send.
+      if (this.fileData == null) {
+        return null;
+      }
       this.SetResponseSignal(new AutoResetEvent(false));
       
       // 发送请求
@@ -221,8 +225,8 @@ namespace FileTransfer2 {
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void OnReceive(IAsyncResult a) {
-      // Each non-empty reply sends the next chunk or ends the transfer. A zero-byte read changes
-      // nothing, and receiving is started again while the socket stays connected.
+      // Each non-empty reply sends the next chunk or ends the transfer, and receiving stops once it
+      // ends. A zero-byte read means the server closed the connection and wakes the waiting caller.
       if ((this.socket != null) && this.socket.Connected) {
         int num = this.socket.EndReceive(a);
         
@@ -233,7 +237,11 @@ namespace FileTransfer2 {
           } else {
             this.completed = true;
             this.GetResponseSignal().Set();
+            return;
           }
+        } else {
+          this.GetResponseSignal().Set();
+          return;
         }
         
         this.BeginReceiveResponse(this.socket);
