@@ -20,8 +20,8 @@ namespace PluginHost.Tests
 				ValdaRioDb.UpdateExtcredits(10002, 1, 3);
 				using (MainForm form = Host.Open(client))
 				{
-					client.Network.Deliver("pay 10002 25 order1 Alice thanks");
-					Assert.Contains("-> friend 10002 paid 25: 10 points, now 13 points", client.Network.Sent);
+					client.Network.Deliver("pay 10002 20 order1 Alice thanks");
+					Assert.Contains("-> friend 10002 paid 20: 10 points, now 13 points", client.Network.Sent);
 				}
 			});
 		}

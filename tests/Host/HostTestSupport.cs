@@ -183,6 +183,36 @@ namespace PluginHost.Tests
 		}
 
 		/// <summary>
+		/// The text of a message box, or null for another window.
+		/// </summary>
+		public static string MessageBoxText(Form open)
+		{
+			return open.GetType().Name.Contains("MessageBox") ? (string)open.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(open) ?? open.Text : null;
+		}
+
+		/// <summary>
+		/// Runs the action and gives the text of the message box it ends with, answered here so
+		/// that no later test meets it.
+		/// </summary>
+		public static string MessageBoxAfter(Action action)
+		{
+			string shown = null;
+			Answering(open =>
+			{
+				if (MessageBoxText(open) != null)
+				{
+					shown = MessageBoxText(open);
+					open.DialogResult = DialogResult.OK;
+				}
+			}, () =>
+			{
+				action();
+				Assert.True(Pump(() => shown != null));
+			});
+			return shown;
+		}
+
+		/// <summary>
 		/// Runs the action while each message box that opens is answered with the result, each
 		/// file dialog with the file; gives the message boxes' texts.
 		/// </summary>
@@ -191,9 +221,9 @@ namespace PluginHost.Tests
 			List<string> texts = new List<string>();
 			Answering(open =>
 			{
-				if (open.GetType().Name.Contains("MessageBox"))
+				if (MessageBoxText(open) != null)
 				{
-					texts.Add((string)open.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(open) ?? open.Text);
+					texts.Add(MessageBoxText(open));
 					open.DialogResult = result;
 				}
 				else if (open.GetType().GetField("owner", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(open) is FileDialog dialog)

@@ -45,6 +45,12 @@ namespace PluginHost.Tests
 				Host.Call(form, "CheckPluginUpdates");
 				Application.DoEvents();
 				Assert.False(File.Exists(update));
+				// A release that fails to download is reported and installs nothing.
+				using (UpdateForm failing = new UpdateForm(Host.LoadedPlugins(form)[0], new System.Version(9, 0)))
+				{
+					Assert.Contains("404", Host.MessageBoxAfter(() => failing.Show()));
+				}
+				Assert.False(File.Exists(update));
 				TestPlugin.Id = 1001;
 				Host.Call(form, "CheckPluginUpdates");
 				Assert.True(Host.Pump(() => File.Exists(update)));
@@ -55,7 +61,7 @@ namespace PluginHost.Tests
 		private static readonly TcpListener lateServer = new TcpListener(IPAddress.Loopback, 0);
 
 		[Fact]
-		public void UpdateWindowClosesOnCancelAndTheLateDownloadIsStillInstalled()
+		public void UpdateWindowCancelStopsItsDownload()
 		{
 			QQClient client = Host.StartingThePlugin(ServiceConfig());
 			using (MainForm form = Host.Open(client))
@@ -70,7 +76,7 @@ namespace PluginHost.Tests
 				Form updateForm = null;
 				Host.Answering(open =>
 				{
-					if (open is UpdateForm && updateForm == null)
+					if (open is UpdateForm && updateForm == null && lateServer.Pending())
 					{
 						updateForm = open;
 						Host.Field<Button>(open, "btnCancel").PerformClick();
@@ -78,49 +84,43 @@ namespace PluginHost.Tests
 				}, () =>
 				{
 					Host.Call(form, "CheckPluginUpdates");
-					Assert.True(Host.Pump(() => updateForm != null && !updateForm.Visible && lateServer.Pending()));
+					Assert.True(Host.Pump(() => updateForm != null && !updateForm.Visible));
 				});
+				// A download still running would install this answer.
 				using (TcpClient download = lateServer.AcceptTcpClient())
 				using (StreamReader request = new StreamReader(download.GetStream()))
 				{
-					while (!string.IsNullOrEmpty(request.ReadLine()))
+					try
 					{
+						while (!string.IsNullOrEmpty(request.ReadLine()))
+						{
+						}
+						byte[] release = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 7\r\nConnection: close\r\n\r\nrelease");
+						download.GetStream().Write(release, 0, release.Length);
 					}
-					byte[] release = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 7\r\nConnection: close\r\n\r\nrelease");
-					download.GetStream().Write(release, 0, release.Length);
+					catch (IOException)
+					{
+						// The cancelled download has closed its connection.
+					}
 				}
-				// The download's end runs the window's whole completion handler, which ends with Close.
-				Assert.True(Host.Pump(() => updateForm.IsDisposed));
-				Assert.Equal(DialogResult.OK, updateForm.DialogResult);
-				Assert.Equal("release", File.ReadAllText(update));
+				Assert.False(Host.Pump(() => File.Exists(update), 2));
 			}
 		}
 
 		[Fact]
-		public void MarketDownloadPutsTheFileInPluginsDownload()
+		public void MarketDownloadPutsTheFileInPluginsDownloadAndReportsAFailedOne()
 		{
 			ServiceConfig();
 			string file = Util.MapFile("plugins/Download/hello.txt");
 			File.Delete(file);
 			using (FormPlugins market = new FormPlugins())
 			{
-				// The download ends with a message box, which is answered here so that no later
-				// test meets it.
-				bool completed = false;
-				Host.Answering(open =>
-				{
-					if (open.GetType().Name.Contains("MessageBox"))
-					{
-						completed = true;
-						open.DialogResult = DialogResult.OK;
-					}
-				}, () =>
-				{
-					market.Download(1, 1);
-					Assert.True(Host.Pump(() => completed));
-				});
+				// The page names the plugin and its file each by its own id.
+				Assert.Equal("下载插件完成", Host.MessageBoxAfter(() => market.Download(1001, 1)));
+				Assert.True(File.Exists(file));
+				// The file of record 3 is gone from the market.
+				Assert.Contains("404", Host.MessageBoxAfter(() => market.DownloadNew(3)));
 			}
-			Assert.True(File.Exists(file));
 		}
 
 		[Fact]

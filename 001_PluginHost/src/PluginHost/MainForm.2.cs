@@ -41,7 +41,7 @@ namespace PluginHost
                 if (client.Config.AutoPay)
                 {
                     //计算积分数量
-                    int inner = (int)(e.Fee - 5);
+                    int inner = (int)e.Fee;
                     // The amount is then scaled as a percentage. With 20 and PayRate 50, this
                     // gives 20 * 50 / 100 = 10 points.
                     inner = (int)(inner * client.Config.PayRate / 100);

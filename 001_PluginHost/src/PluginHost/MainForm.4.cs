@@ -237,7 +237,7 @@ namespace PluginHost
                     if (boxNotify.Checked)
                     {
                         messageNotify.Text = "QQPro:收到人员被邀请通知";
-                        string str = string.Format("收到人员被邀请通知:群:{0}\r\n邀请人:{1}", e.Cluster.Name, e.ClusterMemberAdmin.QQ.ToString());
+                        string str = string.Format("收到人员被邀请通知:群:{0}\r\n邀请人:{1}", e.Cluster.Name, e.ClusterMemberAdmin?.QQ.ToString());
                         messageNotify.BalloonTipTitle = str;
                         messageNotify.ShowBalloonTip(5000);
                     }

@@ -97,15 +97,16 @@ namespace PluginHost
 		/// <returns>是否阻拦加载插件，True：阻拦；False：不阻拦</returns>
 		private bool IsPluginListed(string c)
 		{
-			// Matching is by exact, case-sensitive file name; rows whose Tag is not a Plugin are
-			// ignored.
+			// Matching is by exact, case-sensitive bare file name, so a configured name with a
+			// subfolder matches the same file found by discovery; rows whose Tag is not a Plugin
+			// are ignored.
 			for (Int32 i = 0; i < pluginList.Items.Count; i++)
 			{
 				var p = pluginList.Items[i].Tag as ValdaRio.Framework.SDK.Plugin;
 
 				if (p != null)
 				{
-					if (p.FileName.Equals(c))
+					if (Path.GetFileName(p.FileName).Equals(Path.GetFileName(c)))
 					{
 						return true;
 					}
@@ -377,9 +378,12 @@ namespace PluginHost
 								// Decrypts the whole file with the fixed key and IV under the
 								// default CBC mode and PKCS7 padding, then loads the result from
 								// memory.
-								var aes = Aes.Create();
-								var bufferDLL = aes.CreateDecryptor(Encoding.ASCII.GetBytes("PLUGIN-AES-KEY-PLACEHOLDER-0000!"), Encoding.ASCII.GetBytes("PLUGIN-AES-IV-00")).TransformFinalBlock(origDLLBuffer, 0, origDLLBuffer.Length);
-								r = Assembly.Load(bufferDLL);
+								using (var aes = Aes.Create())
+								using (var decryptor = aes.CreateDecryptor(Encoding.ASCII.GetBytes("PLUGIN-AES-KEY-PLACEHOLDER-0000!"), Encoding.ASCII.GetBytes("PLUGIN-AES-IV-00")))
+								{
+									var bufferDLL = decryptor.TransformFinalBlock(origDLLBuffer, 0, origDLLBuffer.Length);
+									r = Assembly.Load(bufferDLL);
+								}
 							}
 						}
 						else if (c.EndsWith(".dll", StringComparison.OrdinalIgnoreCase))

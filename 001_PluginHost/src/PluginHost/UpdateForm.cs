@@ -24,6 +24,7 @@ namespace PluginHost
 		private StatusStrip statusStrip1;
 		private ToolStripStatusLabel lblProgress;
 		private Button btnCancel;
+		private WebClient webClient;
 		public UpdateForm(Plugin plugin, Version version)
 		{
 			this.TmpPath = Util.MapPath("\\Temp1\\", true);
@@ -60,6 +61,17 @@ namespace PluginHost
 				}));
 				return;
 			}
+			((WebClient)sender).Dispose();
+			// A cancelled download installs nothing; a failed one is shown and installs nothing.
+			if (e.Cancelled)
+			{
+				return;
+			}
+			if (e.Error != null)
+			{
+				MessageBox.Show(e.Error.Message);
+				return;
+			}
 			string text = Path.Combine(this.TmpPath, this.TmpFile);
 			string text2 = Path.Combine(this.TmpPath, this.plugin.FileName);
 			if (File.Exists(text2))
@@ -78,6 +90,12 @@ namespace PluginHost
 			}
 			base.DialogResult = DialogResult.OK;
 			base.Close();
+		}
+		protected override void OnFormClosed(FormClosedEventArgs e)
+		{
+			// Closing the window, as the cancel button does, cancels a download still running.
+			this.webClient?.CancelAsync();
+			base.OnFormClosed(e);
 		}
 		protected override void Dispose(bool disposing)
 		{
@@ -142,10 +160,10 @@ namespace PluginHost
 			try
 			{
 				string address = PluginConfig.Load().ServiceUrl(string.Format("http://plugins.example/plugin/DownloadVersion.aspx?pluginid={0}", this.plugin.PluginId));
-				WebClient webClient = new WebClient();
-				webClient.DownloadFileAsync(new Uri(address), Path.Combine(this.TmpPath, this.TmpFile), this);
-				webClient.DownloadFileCompleted += new AsyncCompletedEventHandler(this.Wc_DownloadFileCompleted);
-				webClient.DownloadProgressChanged += new DownloadProgressChangedEventHandler(this.Wc_DownloadProgressChanged);
+				this.webClient = new WebClient();
+				this.webClient.DownloadFileAsync(new Uri(address), Path.Combine(this.TmpPath, this.TmpFile), this);
+				this.webClient.DownloadFileCompleted += new AsyncCompletedEventHandler(this.Wc_DownloadFileCompleted);
+				this.webClient.DownloadProgressChanged += new DownloadProgressChangedEventHandler(this.Wc_DownloadProgressChanged);
 			}
 			catch (Exception ex)
 			{

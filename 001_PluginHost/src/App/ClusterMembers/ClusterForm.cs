@@ -63,7 +63,7 @@ namespace App.ClusterMembers
             // cni.members.
             this.client.SearchGroupMembers(this.ExternalId);
 
-            this.Text = string.Format("讨厌鬼群资料 - “{0}”（{1}）人数 {2} 创建日期 {3}", cni.Name, cni.ExternalId, cni.gMaxMem, cni.gCrtTime.ToShortDateString());
+            this.Text = string.Format("讨厌鬼群资料 - “{0}”（{1}）人数 {2} 创建日期 {3}", cni.Name, cni.ExternalId, cni.gMemNum, cni.gCrtTime.ToShortDateString());
 
             // Running row number for the # column, starting at 1; the lambda increments it once
             // per member.

@@ -45,13 +45,14 @@ namespace ValdaRio.Forms
         {
             try
             {
-                string text = Encoding.UTF8.GetString(new HttpWebClient().DownloadData(PluginConfig.Load().ServiceUrl(string.Format("http://market.example/api/downloadFileById/{0}", PluginId))));
+                string text = Encoding.UTF8.GetString(new HttpWebClient().DownloadData(PluginConfig.Load().ServiceUrl(string.Format("http://market.example/api/downloadFileById/{0}", FileId))));
                 if (text != null)
                 {
                     UserPluginFile userPluginFile = new JavaScriptSerializer().Deserialize<UserPluginFile>(text);
                     if (userPluginFile != null)
                     {
-                        string text2 = Path.Combine(pluginDir, userPluginFile.File);
+                        // Only the name part is kept, so the file stays in the download folder.
+                        string text2 = Path.Combine(pluginDir, Path.GetFileName(userPluginFile.File));
                         if (File.Exists(text2))
                         {
                             File.Delete(text2);
@@ -81,7 +82,8 @@ namespace ValdaRio.Forms
                     UserPluginFile userPluginFile = new JavaScriptSerializer().Deserialize<UserPluginFile>(text);
                     if (userPluginFile != null)
                     {
-                        string text2 = Path.Combine(pluginDir, userPluginFile.File);
+                        // Only the name part is kept, so the file stays in the download folder.
+                        string text2 = Path.Combine(pluginDir, Path.GetFileName(userPluginFile.File));
                         if (File.Exists(text2))
                         {
                             File.Delete(text2);
@@ -106,6 +108,11 @@ namespace ValdaRio.Forms
             if (InvokeRequired)
             {
                 BeginInvoke(new AsyncCompletedEventHandler(OnDownloadCompleted), sender, e);
+                return;
+            }
+            else if (e.Error != null)
+            {
+                MessageBox.Show(e.Error.Message);
                 return;
             }
             else if (e.UserState != null && e.UserState.ToString().EndsWith(".dll.pk", StringComparison.CurrentCultureIgnoreCase))
