@@ -199,9 +199,10 @@ namespace PluginHost.Tests
 			string shown = null;
 			Answering(open =>
 			{
-				if (MessageBoxText(open) != null)
+				string text = MessageBoxText(open);
+				if (text != null)
 				{
-					shown = MessageBoxText(open);
+					shown = text;
 					open.DialogResult = DialogResult.OK;
 				}
 			}, () =>
@@ -221,9 +222,10 @@ namespace PluginHost.Tests
 			List<string> texts = new List<string>();
 			Answering(open =>
 			{
-				if (MessageBoxText(open) != null)
+				string text = MessageBoxText(open);
+				if (text != null)
 				{
-					texts.Add(MessageBoxText(open));
+					texts.Add(text);
 					open.DialogResult = result;
 				}
 				else if (open.GetType().GetField("owner", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(open) is FileDialog dialog)
