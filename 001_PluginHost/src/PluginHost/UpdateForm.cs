@@ -161,9 +161,9 @@ namespace PluginHost
 			{
 				string address = PluginConfig.Load().ServiceUrl(string.Format("http://plugins.example/plugin/DownloadVersion.aspx?pluginid={0}", this.plugin.PluginId));
 				this.webClient = new WebClient();
-				this.webClient.DownloadFileAsync(new Uri(address), Path.Combine(this.TmpPath, this.TmpFile), this);
 				this.webClient.DownloadFileCompleted += new AsyncCompletedEventHandler(this.Wc_DownloadFileCompleted);
 				this.webClient.DownloadProgressChanged += new DownloadProgressChangedEventHandler(this.Wc_DownloadProgressChanged);
+				this.webClient.DownloadFileAsync(new Uri(address), Path.Combine(this.TmpPath, this.TmpFile), this);
 			}
 			catch (Exception ex)
 			{
