@@ -302,7 +302,7 @@ namespace PluginHost {
             public VerifyImageQQEventArgs Args;
 
             public void InvokeVerifyImage() {
-                Owner.OnVerifyImage2(Sender, Args);
+                Owner.OnVerifyImage(Sender, Args);
             }
         }
         #endregion

@@ -153,7 +153,7 @@ namespace PluginHost
 		}
 
 		/// <summary>
-		/// Carries one keep-alive event; RelayKeepAlive sends it to the host's OnKeepAlive2, and
+		/// Carries one keep-alive event; RelayKeepAlive sends it to the host's OnKeepAlive, and
 		/// DispatchKeepAlive sends it to each plugin.
 		/// </summary>
 		private sealed class KeepAliveDispatcher
@@ -166,7 +166,7 @@ namespace PluginHost
 
 			public void RelayKeepAlive()
 			{
-				this.Host.OnKeepAlive2(this.Sender, this.Args);
+				this.Host.OnKeepAlive(this.Sender, this.Args);
 			}
 
 			/// <summary>
@@ -213,7 +213,7 @@ namespace PluginHost
 		}
 
 		/// <summary>
-		/// Holds one admin-change event; the relay goes to the host's OnClusterAdminChanged2, and
+		/// Holds one admin-change event; the relay goes to the host's OnClusterAdminChanged, and
 		/// the dispatch walks the plugins.
 		/// </summary>
 		private sealed class ClusterAdminDispatcher
@@ -226,7 +226,7 @@ namespace PluginHost
 
 			public void RelayClusterAdminChanged()
 			{
-				this.Host.OnClusterAdminChanged2(this.Sender, this.Args);
+				this.Host.OnClusterAdminChanged(this.Sender, this.Args);
 			}
 
 			public void DispatchClusterAdminChanged()
@@ -270,7 +270,7 @@ namespace PluginHost
 
 		/// <summary>
 		/// Follows the same pattern for card changes, with the relay going to the host's
-		/// OnCardChanged2.
+		/// OnCardChanged.
 		/// </summary>
 		private sealed class CardChangedDispatcher
 		{
@@ -282,7 +282,7 @@ namespace PluginHost
 
 			public void RelayCardChanged()
 			{
-				this.Host.OnCardChanged2(this.Sender, this.Args);
+				this.Host.OnCardChanged(this.Sender, this.Args);
 			}
 
 			/// <summary>

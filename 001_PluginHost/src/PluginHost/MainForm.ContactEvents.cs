@@ -15,7 +15,7 @@ namespace PluginHost
 {
 	internal sealed partial class MainForm : FormBase
 	{
-		private void OnReceiveVibration2(object sender, ReceiveVibrationQQEventArgs e)
+		private void OnReceiveVibration(object sender, ReceiveVibrationQQEventArgs e)
 		{
 			ThreadStart invoker = ThreadStartHolder.Worker;
 			Action worker = ActionCache.Instance;
@@ -101,7 +101,7 @@ namespace PluginHost
 				this.Log(format, args);
 			}
 		}
-		private void OnMemberExitCluster2(object sender, MemberExitClusterQQEventArgs e)
+		private void OnMemberExitCluster(object sender, MemberExitClusterQQEventArgs e)
 		{
 			ThreadStart invoker = ThreadStartHolder.Worker;
 			Action worker = ActionCache.Instance;
@@ -213,7 +213,7 @@ namespace PluginHost
 				base.Close();
 			}
 		}
-        private void OnKeepAlive2(object sender, KeepAliveQQEventArgs e)
+        private void OnKeepAlive(object sender, KeepAliveQQEventArgs e)
 		{
 			ThreadStart invoker = ThreadStartHolder.Worker;
 			Action worker = ActionCache.Instance;
@@ -289,7 +289,7 @@ namespace PluginHost
                     Environment.Exit(ResourceData.ReadInt32(6528));
 			    }
 		}
-        private void OnClusterAdminChanged2(object sender, ClusterAdminChangedQQEventArgs e)
+        private void OnClusterAdminChanged(object sender, ClusterAdminChangedQQEventArgs e)
 		{
 			ThreadStart invoker = ThreadStartHolder.Worker;
 			Func<ClusterMember, bool> isSelf = ClusterMemberPredicateCache.Instance;
@@ -351,7 +351,7 @@ namespace PluginHost
 				this.Log(format, args);
 			}
 		}
-        private void OnCardChanged2(object sender, CardChangedQQEventArgs e)
+        private void OnCardChanged(object sender, CardChangedQQEventArgs e)
 		{
 			ThreadStart invoker = ThreadStartHolder.Worker;
 			Action worker = ActionCache.Instance;

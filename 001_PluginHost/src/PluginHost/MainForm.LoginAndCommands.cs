@@ -1,7 +1,7 @@
 /*
  * The handlers that the constructor hooks and no other part holds: the licence answer, login and
  * friend status, signatures, refused group joins, verify images and the sign-in itself, each
- * following OnCardChanged2: back onto the UI thread, log the event, hand it to the plugins on a
+ * following OnCardChanged: back onto the UI thread, log the event, hand it to the plugins on a
  * task. Also the admin chat commands and the plugin update check, and the missing halves of the
  * context classes.
  */
@@ -33,7 +33,7 @@ namespace PluginHost
 
 			public void InvokeLoginStatusChanged()
 			{
-				Host.OnLoginStatusChanged2(Sender, Args);
+				Host.OnLoginStatusChanged(Sender, Args);
 			}
 		}
 
@@ -78,7 +78,7 @@ namespace PluginHost
 			Log("授权验证结果:{0}", e.Message);
 		}
 
-		private void OnLoginStatusChanged2(object sender, LoginStatusChangedQQEventArgs e)
+		private void OnLoginStatusChanged(object sender, LoginStatusChangedQQEventArgs e)
 		{
 			LoginStatusContext context = new LoginStatusContext { Host = this, Sender = sender, Args = e };
 			if (InvokeRequired)
@@ -97,7 +97,7 @@ namespace PluginHost
 			}
 		}
 
-		private void OnStatusChanged2(object sender, StatusChangedQQEventArgs e)
+		private void OnStatusChanged(object sender, StatusChangedQQEventArgs e)
 		{
 			StatusChangedContext context = new StatusChangedContext { Host = this, Sender = sender, EventArgs = e };
 			if (InvokeRequired)
@@ -116,7 +116,7 @@ namespace PluginHost
 			}
 		}
 
-		private void OnSignatureChanged2(object sender, SignatureChangedQQEventArgs e)
+		private void OnSignatureChanged(object sender, SignatureChangedQQEventArgs e)
 		{
 			SignatureChangedContext context = new SignatureChangedContext { Host = this, Sender = sender, EventArgs = e };
 			if (InvokeRequired)
@@ -135,7 +135,7 @@ namespace PluginHost
 			}
 		}
 
-		private void OnRejectJoinCluster2(object sender, RejectJoinClusterQQEventArgs e)
+		private void OnRejectJoinCluster(object sender, RejectJoinClusterQQEventArgs e)
 		{
 			RejectJoinClusterDispatch context = new RejectJoinClusterDispatch { Host = this, Sender = sender, EventArgs = e };
 			if (InvokeRequired)
@@ -154,7 +154,7 @@ namespace PluginHost
 			}
 		}
 
-		private void OnVerifyImage2(object sender, VerifyImageQQEventArgs e)
+		private void OnVerifyImage(object sender, VerifyImageQQEventArgs e)
 		{
 			VerifyImageContext context = new VerifyImageContext { Owner = this, Sender = sender, Args = e };
 			if (InvokeRequired)

@@ -125,12 +125,12 @@ namespace PluginHost
             public StatusChangedQQEventArgs EventArgs;
 
             /// <summary>
-            /// Forwards to OnStatusChanged2, which is a separate entry point from the add-on loop
+            /// Forwards to OnStatusChanged, which is a separate entry point from the add-on loop
             /// in DispatchStatusChanged.
             /// </summary>
             public void InvokeStatusChanged()
             {
-                Host.OnStatusChanged2(Sender, EventArgs);
+                Host.OnStatusChanged(Sender, EventArgs);
             }
 
             /// <summary>
@@ -193,11 +193,11 @@ namespace PluginHost
             public SignatureChangedQQEventArgs EventArgs;
 
             /// <summary>
-            /// Forwards to OnSignatureChanged2 with the stored state, apart from the add-on loop.
+            /// Forwards to OnSignatureChanged with the stored state, apart from the add-on loop.
             /// </summary>
             public void InvokeSignatureChanged()
             {
-                Host.OnSignatureChanged2(Sender, EventArgs);
+                Host.OnSignatureChanged(Sender, EventArgs);
             }
 
             /// <summary>
@@ -257,7 +257,7 @@ namespace PluginHost
 
             public void InvokeRejectJoinCluster()
             {
-                Host.OnRejectJoinCluster2(Sender, EventArgs);
+                Host.OnRejectJoinCluster(Sender, EventArgs);
             }
 
             /// <summary>
@@ -315,7 +315,7 @@ namespace PluginHost
 
             public void InvokeReceiveVibration()
             {
-                Host.OnReceiveVibration2(Sender, EventArgs);
+                Host.OnReceiveVibration(Sender, EventArgs);
             }
 
             /// <summary>
@@ -436,11 +436,11 @@ namespace PluginHost
             public MemberExitClusterQQEventArgs Args;
 
             /// <summary>
-            /// Forwards the stored sender and arguments to OnMemberExitCluster2 unchanged.
+            /// Forwards the stored sender and arguments to OnMemberExitCluster unchanged.
             /// </summary>
             public void InvokeMemberExitCluster()
             {
-                Host.OnMemberExitCluster2(Sender, Args);
+                Host.OnMemberExitCluster(Sender, Args);
             }
         }
     }

@@ -60,10 +60,10 @@ namespace PluginHost
 		{
 			// Invoke runs the dispatch synchronously on the form's thread, so the client's raising
 			// thread waits until every add-in has returned.
-			Invoke(new Action(() => OnClusterNoticeChanged2(sender, e)));
+			Invoke(new Action(() => OnClusterNoticeChanged(sender, e)));
 		}
 
-		private void OnClusterNoticeChanged2(object sender, ClusterNoticeChangedEventArgs e)
+		private void OnClusterNoticeChanged(object sender, ClusterNoticeChangedEventArgs e)
 		{
 			// This reads loadedPlugins, whereas the verify-image handler reads client.Plugins.
 			for (int i = 0; i < loadedPlugins.Count; ++i)
@@ -92,10 +92,10 @@ namespace PluginHost
 
 		private void OnSDK_ClusterEvent(object sender, ClusterEventArgs e)
 		{
-			Invoke(new Action(() => OnClusterEvent2(sender, e)));
+			Invoke(new Action(() => OnClusterEvent(sender, e)));
 		}
 
-		private void OnClusterEvent2(object sender, ClusterEventArgs e)
+		private void OnClusterEvent(object sender, ClusterEventArgs e)
 		{
 			for (int i = 0; i < loadedPlugins.Count; ++i)
 			{
@@ -132,7 +132,7 @@ namespace PluginHost
 
 		private void OnSDK_LoginStatusChangedEvent(object sender, LoginStatusChangedQQEventArgs e)
 		{
-			Invoke(new Action(() => OnLoginStatusChanged2(sender, e)));
+			Invoke(new Action(() => OnLoginStatusChanged(sender, e)));
 		}
 
 		#endregion
