@@ -45,10 +45,6 @@ namespace PluginHost {
 			
 			string
 			result;
-			// The delegate comes from ThreadStartHolder.Worker and is built from the closure's
-			// ForwardClusterIM only when that holder is null.
-			System.Threading.ThreadStart invoker = ThreadStartHolder.Worker;
-			System.Action worker = ActionCache.Instance;
 			// The closure carries sender, args and this, so work queued through BeginInvoke or
 			// started as a task can reach them after this call returns.
 			MainForm.ClusterEventClosure closure = new MainForm.ClusterEventClosure();
@@ -60,12 +56,7 @@ namespace PluginHost {
 			// thread.
 			if (InvokeRequired)
 			{
-			if (invoker == null)
-			{
-			invoker = new System.Threading.ThreadStart(closure.ForwardClusterIM);
-			}
-			
-			base.BeginInvoke(invoker);
+			base.BeginInvoke(new System.Threading.ThreadStart(closure.ForwardClusterIM));
 			
 			return;
 			}
@@ -76,8 +67,7 @@ namespace PluginHost {
 			try
 			{
 				
-				object[] receivedArgs = ObjectArrayFactory.
-				CreateArray(ResourceData.ReadInt32(7040));
+				object[] receivedArgs = new object[ResourceData.ReadInt32(7040)];
 				receivedArgs[ResourceData.ReadInt32(7044)] = args.ClusterMember;
 				receivedArgs[ResourceData.ReadInt32(7048)] = args.Cluster;
 				receivedArgs[ResourceData.ReadInt32(7052)] = args.Message;
@@ -111,8 +101,7 @@ namespace PluginHost {
 					Config.OtherQQRobots.Contains(args.ClusterMember.QQ))
 					{
 						
-						object[] robotArgs = ObjectArrayFactory.
-						CreateArray(ResourceData.ReadInt32(7056));
+						object[] robotArgs = new object[ResourceData.ReadInt32(7056)];
 						robotArgs[ResourceData.ReadInt32(7060)] = args.ClusterMember.QQ;
 						
 						Log(
@@ -141,15 +130,10 @@ namespace PluginHost {
 				Config.OfflineMessage ==
 				false)
 				{
-					if (DateTimeLessThanComparer.
-					
-					
-					IsLessThan(args.SendTime, client.User.
-					LoginTime))
+					if (args.SendTime < client.User.LoginTime)
 					{
 						
-						object[] offlineArgs = ObjectArrayFactory.
-						CreateArray(ResourceData.ReadInt32(7064));
+						object[] offlineArgs = new object[ResourceData.ReadInt32(7064)];
 						offlineArgs[ResourceData.ReadInt32(7068)] = args.ClusterMember;
 						offlineArgs[ResourceData.ReadInt32(7072)] = args.Cluster;
 						offlineArgs[ResourceData.ReadInt32(7076)] = args.Message;
@@ -195,8 +179,7 @@ namespace PluginHost {
 				false)
 				{
 					
-					object[] replyArgs = ObjectArrayFactory.
-					CreateArray(ResourceData.ReadInt32(7084));
+					object[] replyArgs = new object[ResourceData.ReadInt32(7084)];
 					replyArgs[ResourceData.ReadInt32(7088)] = args.Cluster;
 					replyArgs[ResourceData.ReadInt32(7092)] = args.ClusterMember;
 					replyArgs[ResourceData.ReadInt32(7096)] = reply;
@@ -226,11 +209,7 @@ namespace PluginHost {
 					(
 						result,
 						
-						ObjectArrayFactory.
-						CreateArray(
-							ResourceData.
-						
-						ReadInt32(7100))
+						new object[ResourceData.ReadInt32(7100)]
 					);
 					
 					args.Cancel = ResourceData.
@@ -258,12 +237,8 @@ namespace PluginHost {
 				
 				Factory;
 				
-				if (worker == null)
-				{
-				worker = new System.Action(closure.DispatchClusterIM);
-				}
 				var task = 
-				factory.StartNew(worker);
+				factory.StartNew(new System.Action(closure.DispatchClusterIM));
 				
 				
 				
@@ -274,8 +249,7 @@ namespace PluginHost {
 			catch (System.Exception ex)
 			{
 				
-				object[] errorArgs = ObjectArrayFactory.
-				CreateArray(ResourceData.ReadInt32(7108));
+				object[] errorArgs = new object[ResourceData.ReadInt32(7108)];
 				errorArgs[ResourceData.ReadInt32(7112)] = StringTable.GetString(10623);
 				errorArgs[ResourceData.ReadInt32(7116)] = ex.Message;
 				errorArgs[ResourceData.ReadInt32(7120)] = ex.StackTrace;
@@ -313,22 +287,13 @@ namespace PluginHost {
 			
 			string
 			reply,result;
-			// As in the group handler, the closure's RunNormalIM is used only when
-			// ThreadStartHolder.Worker is null.
-			System.Threading.ThreadStart invoker = ThreadStartHolder.Worker;
-			System.Action worker = ActionCache.Instance;
 			MainForm.NormalEventClosure closure = new MainForm.NormalEventClosure();
 			closure.Sender = sender;
 			closure.Args = args;
 			closure.Owner = this;
 			if (InvokeRequired)
 			{
-			if (invoker == null)
-			{
-			invoker = new System.Threading.ThreadStart(closure.RunNormalIM);
-			}
-			
-			base.BeginInvoke(invoker);
+			base.BeginInvoke(new System.Threading.ThreadStart(closure.RunNormalIM));
 			
 			return;
 			}
@@ -336,8 +301,7 @@ namespace PluginHost {
 			
 			try
 			{
-				object[] receivedArgs = ObjectArrayFactory.
-				CreateArray(ResourceData.ReadInt32(7124));
+				object[] receivedArgs = new object[ResourceData.ReadInt32(7124)];
 				receivedArgs[ResourceData.ReadInt32(7128)] = args.QQ;
 				receivedArgs[ResourceData.ReadInt32(7132)] = args.Message;
 				
@@ -355,15 +319,10 @@ namespace PluginHost {
 				Config.OfflineMessage ==
 				false)
 				{
-					if (DateTimeLessThanComparer.
-					
-					
-					IsLessThan(args.SendTime, client.User.
-					LoginTime))
+					if (args.SendTime < client.User.LoginTime)
 					{
 						
-						object[] offlineArgs = ObjectArrayFactory.
-						CreateArray(ResourceData.ReadInt32(7136));
+						object[] offlineArgs = new object[ResourceData.ReadInt32(7136)];
 						offlineArgs[ResourceData.ReadInt32(7140)] = args.QQ;
 						offlineArgs[ResourceData.ReadInt32(7144)] = args.Message;
 						
@@ -407,8 +366,7 @@ namespace PluginHost {
 				false)
 				{
 					
-					object[] replyArgs = ObjectArrayFactory.
-					CreateArray(ResourceData.ReadInt32(7156));
+					object[] replyArgs = new object[ResourceData.ReadInt32(7156)];
 					replyArgs[ResourceData.ReadInt32(7160)] = args.QQ;
 					replyArgs[ResourceData.ReadInt32(7164)] = reply;
 					
@@ -438,11 +396,7 @@ namespace PluginHost {
 					(
 						result,
 						
-						ObjectArrayFactory.
-						CreateArray(
-							ResourceData.
-						
-						ReadInt32(7172))
+						new object[ResourceData.ReadInt32(7172)]
 					);
 					
 					args.Cancel = ResourceData.
@@ -463,16 +417,12 @@ namespace PluginHost {
 				
 				
 				// Messages with no reply go to the closure's DispatchNormalIM on a thread-pool
-				// task; the worker from ActionCache.Instance is used instead when it is not null.
+				// task.
 				var factory = System.Threading.Tasks.Task.
 				
 				Factory;
-				if (worker == null)
-				{
-				worker = new System.Action(closure.DispatchNormalIM);
-				}
 				var task = 
-				factory.StartNew(worker);
+				factory.StartNew(new System.Action(closure.DispatchNormalIM));
 				
 				
 				
@@ -483,8 +433,7 @@ namespace PluginHost {
 			
 			catch (System.Exception ex)
 			{
-				object[] errorArgs = ObjectArrayFactory.
-				CreateArray(ResourceData.ReadInt32(7180));
+				object[] errorArgs = new object[ResourceData.ReadInt32(7180)];
 				errorArgs[ResourceData.ReadInt32(7184)] = StringTable.GetString(10893);
 				errorArgs[ResourceData.ReadInt32(7188)] = ex.Message;
 				errorArgs[ResourceData.ReadInt32(7192)] = ex.StackTrace;
@@ -586,8 +535,7 @@ namespace PluginHost {
             catch (System.Exception ex)
             {
                 
-                object[] errorArgs = ObjectArrayFactory.
-                CreateArray(ResourceData.ReadInt32(7196));
+                object[] errorArgs = new object[ResourceData.ReadInt32(7196)];
                 errorArgs[ResourceData.ReadInt32(7200)] = ex.Message;
                 errorArgs[ResourceData.ReadInt32(7204)] = ex.StackTrace;
                 

@@ -50,7 +50,7 @@ namespace PluginHost
 							// The array size and the slot that takes PluginName both come from
 							// ResourceData, and the format comes from StringTable, so the log text
 							// depends on those tables agreeing.
-							object[] parameters = ObjectArrayFactory.CreateArray(ResourceData.ReadInt32(15540));
+							object[] parameters = new object[ResourceData.ReadInt32(15540)];
 							parameters[ResourceData.ReadInt32(15544)] = this.Host.loadedPlugins[index].PluginName;
 							form.Log(format, parameters);
 							return;
@@ -63,11 +63,11 @@ namespace PluginHost
 						// does not stop later plugins.
 						MainForm form = this.Host;
 						string format = StringTable.GetString(8779);
-						object[] parameters = ObjectArrayFactory.CreateArray(ResourceData.ReadInt32(15548));
+						object[] parameters = new object[ResourceData.ReadInt32(15548)];
 						// The first log argument joins the plugin object with a per-event string
 						// from StringTable, which tells the event kinds apart in the shared error
 						// format.
-						parameters[ResourceData.ReadInt32(15552)] = ObjectPairConcatenator.ConcatTwoObjects(this.Host.loadedPlugins[index], StringTable.GetString(9709));
+						parameters[ResourceData.ReadInt32(15552)] = string.Concat(this.Host.loadedPlugins[index], StringTable.GetString(9709));
 						parameters[ResourceData.ReadInt32(15556)] = ex.Message;
 						parameters[ResourceData.ReadInt32(15560)] = ex.StackTrace;
 						form.Log(format, parameters);
@@ -131,7 +131,7 @@ namespace PluginHost
 						{
 							MainForm form = this.Host;
 							string format = StringTable.GetString(32196);
-							object[] parameters = ObjectArrayFactory.CreateArray(ResourceData.ReadInt32(15572));
+							object[] parameters = new object[ResourceData.ReadInt32(15572)];
 							parameters[ResourceData.ReadInt32(15576)] = this.Host.loadedPlugins[index].PluginName;
 							form.Log(format, parameters);
 							return;
@@ -141,8 +141,8 @@ namespace PluginHost
 					{
 						MainForm form = this.Host;
 						string format = StringTable.GetString(8779);
-						object[] parameters = ObjectArrayFactory.CreateArray(ResourceData.ReadInt32(15580));
-						parameters[ResourceData.ReadInt32(15584)] = ObjectPairConcatenator.ConcatTwoObjects(this.Host.loadedPlugins[index], StringTable.GetString(9779));
+						object[] parameters = new object[ResourceData.ReadInt32(15580)];
+						parameters[ResourceData.ReadInt32(15584)] = string.Concat(this.Host.loadedPlugins[index], StringTable.GetString(9779));
 						parameters[ResourceData.ReadInt32(15588)] = ex.Message;
 						parameters[ResourceData.ReadInt32(15592)] = ex.StackTrace;
 						form.Log(format, parameters);
@@ -189,7 +189,7 @@ namespace PluginHost
 						{
 							MainForm form = this.Host;
 							string format = StringTable.GetString(32196);
-							object[] parameters = ObjectArrayFactory.CreateArray(ResourceData.ReadInt32(15604));
+							object[] parameters = new object[ResourceData.ReadInt32(15604)];
 							parameters[ResourceData.ReadInt32(15608)] = this.Host.loadedPlugins[index].PluginName;
 							form.Log(format, parameters);
 							return;
@@ -199,10 +199,10 @@ namespace PluginHost
 					{
 						MainForm form = this.Host;
 						string format = StringTable.GetString(8779);
-						object[] parameters = ObjectArrayFactory.CreateArray(ResourceData.ReadInt32(15612));
+						object[] parameters = new object[ResourceData.ReadInt32(15612)];
 						// The string joined with the plugin differs from the other dispatchers, so
 						// error log lines show which event was being handled.
-						parameters[ResourceData.ReadInt32(15616)] = ObjectPairConcatenator.ConcatTwoObjects(this.Host.loadedPlugins[index], StringTable.GetString(9803));
+						parameters[ResourceData.ReadInt32(15616)] = string.Concat(this.Host.loadedPlugins[index], StringTable.GetString(9803));
 						parameters[ResourceData.ReadInt32(15620)] = ex.Message;
 						parameters[ResourceData.ReadInt32(15624)] = ex.StackTrace;
 						form.Log(format, parameters);
@@ -247,7 +247,7 @@ namespace PluginHost
 						{
 							MainForm form = this.Host;
 							string format = StringTable.GetString(32196);
-							object[] parameters = ObjectArrayFactory.CreateArray(ResourceData.ReadInt32(15636));
+							object[] parameters = new object[ResourceData.ReadInt32(15636)];
 							parameters[ResourceData.ReadInt32(15640)] = this.Host.loadedPlugins[index].PluginName;
 							form.Log(format, parameters);
 							return;
@@ -257,8 +257,8 @@ namespace PluginHost
 					{
 						MainForm form = this.Host;
 						string format = StringTable.GetString(8779);
-						object[] parameters = ObjectArrayFactory.CreateArray(ResourceData.ReadInt32(15644));
-						parameters[ResourceData.ReadInt32(15648)] = ObjectPairConcatenator.ConcatTwoObjects(this.Host.loadedPlugins[index], StringTable.GetString(9928));
+						object[] parameters = new object[ResourceData.ReadInt32(15644)];
+						parameters[ResourceData.ReadInt32(15648)] = string.Concat(this.Host.loadedPlugins[index], StringTable.GetString(9928));
 						parameters[ResourceData.ReadInt32(15652)] = ex.Message;
 						parameters[ResourceData.ReadInt32(15656)] = ex.StackTrace;
 						form.Log(format, parameters);
@@ -305,7 +305,7 @@ namespace PluginHost
 						{
 							MainForm form = this.Host;
 							string format = StringTable.GetString(32196);
-							object[] parameters = ObjectArrayFactory.CreateArray(ResourceData.ReadInt32(15668));
+							object[] parameters = new object[ResourceData.ReadInt32(15668)];
 							parameters[ResourceData.ReadInt32(15672)] = this.Host.loadedPlugins[index].PluginName;
 							form.Log(format, parameters);
 							return;
@@ -315,8 +315,8 @@ namespace PluginHost
 					{
 						MainForm form = this.Host;
 						string format = StringTable.GetString(8779);
-						object[] parameters = ObjectArrayFactory.CreateArray(ResourceData.ReadInt32(15676));
-						parameters[ResourceData.ReadInt32(15680)] = ObjectPairConcatenator.ConcatTwoObjects(this.Host.loadedPlugins[index], StringTable.GetString(9998));
+						object[] parameters = new object[ResourceData.ReadInt32(15676)];
+						parameters[ResourceData.ReadInt32(15680)] = string.Concat(this.Host.loadedPlugins[index], StringTable.GetString(9998));
 						parameters[ResourceData.ReadInt32(15684)] = ex.Message;
 						parameters[ResourceData.ReadInt32(15688)] = ex.StackTrace;
 						form.Log(format, parameters);
@@ -363,7 +363,7 @@ namespace PluginHost
 						{
 							MainForm form = this.Host;
 							string format = StringTable.GetString(32196);
-							object[] parameters = ObjectArrayFactory.CreateArray(ResourceData.ReadInt32(15700));
+							object[] parameters = new object[ResourceData.ReadInt32(15700)];
 							parameters[ResourceData.ReadInt32(15704)] = this.Host.loadedPlugins[index].PluginName;
 							form.Log(format, parameters);
 							return;
@@ -373,8 +373,8 @@ namespace PluginHost
 					{
 						MainForm form = this.Host;
 						string format = StringTable.GetString(8779);
-						object[] parameters = ObjectArrayFactory.CreateArray(ResourceData.ReadInt32(15708));
-						parameters[ResourceData.ReadInt32(15712)] = ObjectPairConcatenator.ConcatTwoObjects(this.Host.loadedPlugins[index], StringTable.GetString(10054));
+						object[] parameters = new object[ResourceData.ReadInt32(15708)];
+						parameters[ResourceData.ReadInt32(15712)] = string.Concat(this.Host.loadedPlugins[index], StringTable.GetString(10054));
 						parameters[ResourceData.ReadInt32(15716)] = ex.Message;
 						parameters[ResourceData.ReadInt32(15720)] = ex.StackTrace;
 						form.Log(format, parameters);
@@ -417,7 +417,7 @@ namespace PluginHost
 						{
 							MainForm form = this.Host;
 							string format = StringTable.GetString(32196);
-							object[] parameters = ObjectArrayFactory.CreateArray(ResourceData.ReadInt32(15732));
+							object[] parameters = new object[ResourceData.ReadInt32(15732)];
 							parameters[ResourceData.ReadInt32(15736)] = this.Host.loadedPlugins[index].PluginName;
 							form.Log(format, parameters);
 							// Returning here skips the index step and ends the method. Only the
@@ -430,8 +430,8 @@ namespace PluginHost
 					{
 						MainForm form = this.Host;
 						string format = StringTable.GetString(8779);
-						object[] parameters = ObjectArrayFactory.CreateArray(ResourceData.ReadInt32(15740));
-						parameters[ResourceData.ReadInt32(15744)] = ObjectPairConcatenator.ConcatTwoObjects(this.Host.loadedPlugins[index], StringTable.GetString(10114));
+						object[] parameters = new object[ResourceData.ReadInt32(15740)];
+						parameters[ResourceData.ReadInt32(15744)] = string.Concat(this.Host.loadedPlugins[index], StringTable.GetString(10114));
 						parameters[ResourceData.ReadInt32(15748)] = ex.Message;
 						parameters[ResourceData.ReadInt32(15752)] = ex.StackTrace;
 						form.Log(format, parameters);

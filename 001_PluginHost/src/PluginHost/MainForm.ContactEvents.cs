@@ -17,19 +17,13 @@ namespace PluginHost
 	{
 		private void OnReceiveVibration(object sender, ReceiveVibrationQQEventArgs e)
 		{
-			ThreadStart invoker = ThreadStartHolder.Worker;
-			Action worker = ActionCache.Instance;
 			MainForm.ReceiveVibrationDispatch context = new MainForm.ReceiveVibrationDispatch();
 			context.Sender = sender;
 			context.EventArgs = e;
 			context.Host = this;
 			if (base.InvokeRequired)
 			{
-				if (invoker == null)
-				{
-					invoker = new ThreadStart(context.InvokeReceiveVibration);
-				}
-				base.BeginInvoke(invoker);
+				base.BeginInvoke(new ThreadStart(context.InvokeReceiveVibration));
 				return;
 			}
 			try
@@ -37,28 +31,24 @@ namespace PluginHost
                 if (context.EventArgs.First)
 				{
 					string format = StringTable.Get(9591);
-					object[] args = ObjectArrayFactory.CreateArray(ResourceData.ReadInt32(6348));
+					object[] args = new object[ResourceData.ReadInt32(6348)];
 					args[ResourceData.ReadInt32(6352)] = context.EventArgs.QQ;
 					this.Log(format, args);
 				}
                 else
 				{
 					string format = StringTable.Get(9620);
-					object[] args = ObjectArrayFactory.CreateArray(ResourceData.ReadInt32(6356));
+					object[] args = new object[ResourceData.ReadInt32(6356)];
 					args[ResourceData.ReadInt32(6360)] = context.EventArgs.QQ;
 					this.Log(format, args);
 				}
 				TaskFactory factory = Task.Factory;
-				if (worker == null)
-				{
-					worker = new Action(context.DispatchReceiveVibration);
-				}
-				factory.StartNew(worker);
+				factory.StartNew(new Action(context.DispatchReceiveVibration));
 			}
 			catch (Exception ex)
 			{
 				string format = StringTable.Get(8779);
-				object[] args = ObjectArrayFactory.CreateArray(ResourceData.ReadInt32(6364));
+				object[] args = new object[ResourceData.ReadInt32(6364)];
 				args[ResourceData.ReadInt32(6368)] = StringTable.Get(9641);
 				args[ResourceData.ReadInt32(6372)] = ex.Message;
 				args[ResourceData.ReadInt32(6376)] = ex.StackTrace;
@@ -67,34 +57,24 @@ namespace PluginHost
 		}
         private void OnQQLevelChanged(object sender, QQLevelQQEventArgs e)
 		{
-			ThreadStart invoker = ThreadStartHolder.Worker;
-			Action worker = ActionCache.Instance;
 			MainForm.QQLevelDispatch context = new MainForm.QQLevelDispatch();
 			context.Sender = sender;
 			context.EventArgs = e;
 			context.Host = this;
 			if (base.InvokeRequired)
 			{
-				if (invoker == null)
-				{
-					invoker = new ThreadStart(context.InvokeQQLevel);
-				}
-				base.BeginInvoke(invoker);
+				base.BeginInvoke(new ThreadStart(context.InvokeQQLevel));
 				return;
 			}
 			try
 			{
 				TaskFactory factory = Task.Factory;
-				if (worker == null)
-				{
-					worker = new Action(context.DispatchQQLevel);
-				}
-				factory.StartNew(worker);
+				factory.StartNew(new Action(context.DispatchQQLevel));
 			}
 			catch (Exception ex)
 			{
 				string format = StringTable.Get(8779);
-				object[] args = ObjectArrayFactory.CreateArray(ResourceData.ReadInt32(6380));
+				object[] args = new object[ResourceData.ReadInt32(6380)];
 				args[ResourceData.ReadInt32(6384)] = StringTable.Get(9650);
 				args[ResourceData.ReadInt32(6388)] = ex.Message;
 				args[ResourceData.ReadInt32(6392)] = ex.StackTrace;
@@ -103,28 +83,22 @@ namespace PluginHost
 		}
 		private void OnMemberExitCluster(object sender, MemberExitClusterQQEventArgs e)
 		{
-			ThreadStart invoker = ThreadStartHolder.Worker;
-			Action worker = ActionCache.Instance;
 			MainForm.MemberExitClusterDispatch context = new MainForm.MemberExitClusterDispatch();
 			context.Sender = sender;
 			context.Args = e;
 			context.Host = this;
 			if (base.InvokeRequired)
 			{
-				if (invoker == null)
-				{
-					invoker = new ThreadStart(context.InvokeMemberExitCluster);
-				}
-				base.BeginInvoke(invoker);
+				base.BeginInvoke(new ThreadStart(context.InvokeMemberExitCluster));
 				return;
 			}
 			try
 			{
-                ListViewItem listViewItem = ListViewItemTryCaster.TryCast(context.Args.Cluster.Tag);
+                ListViewItem listViewItem = context.Args.Cluster.Tag as ListViewItem;
 				if (listViewItem != null && context.Args.ClusterMember.QQ == this.client.User.QQ)
 				{
 					string format = StringTable.Get(9663);
-					object[] args = ObjectArrayFactory.CreateArray(ResourceData.ReadInt32(6396));
+					object[] args = new object[ResourceData.ReadInt32(6396)];
 					args[ResourceData.ReadInt32(6400)] = context.Args.ClusterMemberAdmin;
 					args[ResourceData.ReadInt32(6404)] = context.Args.Cluster;
 					this.Log(format, args);
@@ -135,7 +109,7 @@ namespace PluginHost
 					if (listViewItem != null && context.Args.Cluster.members != null)
 					{
 						string format = StringTable.Get(9688);
-						object[] args = ObjectArrayFactory.CreateArray(ResourceData.ReadInt32(6408));
+						object[] args = new object[ResourceData.ReadInt32(6408)];
 						args[ResourceData.ReadInt32(6412)] = context.Args.ClusterMember;
 						args[ResourceData.ReadInt32(6416)] = context.Args.Cluster;
 						this.Log(format, args);
@@ -143,16 +117,12 @@ namespace PluginHost
 					}
 				}
 				TaskFactory factory = Task.Factory;
-				if (worker == null)
-				{
-					worker = new Action(context.DispatchMemberExitCluster);
-				}
-				factory.StartNew(worker);
+				factory.StartNew(new Action(context.DispatchMemberExitCluster));
 			}
 			catch (Exception ex)
 			{
 				string format = StringTable.Get(8779);
-				object[] args = ObjectArrayFactory.CreateArray(ResourceData.ReadInt32(6424));
+				object[] args = new object[ResourceData.ReadInt32(6424)];
 				args[ResourceData.ReadInt32(6428)] = StringTable.Get(9709);
 				args[ResourceData.ReadInt32(6432)] = ex.Message;
 				args[ResourceData.ReadInt32(6436)] = ex.StackTrace;
@@ -161,45 +131,35 @@ namespace PluginHost
 		}
 		private void OnConnectionLost(object sender, LostConnectionQQEventArgs e)
 		{
-			ThreadStart invoker = ThreadStartHolder.Worker;
-			Action worker = ActionCache.Instance;
 			MainForm.ConnectionLostState context = new MainForm.ConnectionLostState();
 			context.Sender = sender;
 			context.Args = e;
 			context.Host = this;
 			if (base.InvokeRequired)
 			{
-				if (invoker == null)
-				{
-					invoker = new ThreadStart(context.RelayLostConnection);
-				}
-				base.BeginInvoke(invoker);
+				base.BeginInvoke(new ThreadStart(context.RelayLostConnection));
 				return;
 			}
 			try
 			{
 				string format = StringTable.Get(9718);
-				object[] args = ObjectArrayFactory.CreateArray(ResourceData.ReadInt32(6440));
+				object[] args = new object[ResourceData.ReadInt32(6440)];
 				args[ResourceData.ReadInt32(6444)] = context.Args.Message;
 				this.Log(format, args);
 				string text = string.Format(StringTable.Get(9733), this.client.User.QQ, context.Args.Message);
 				string mailFormat = StringTable.Get(9752);
-				object[] mailArgs = ObjectArrayFactory.CreateArray(ResourceData.ReadInt32(6448));
+				object[] mailArgs = new object[ResourceData.ReadInt32(6448)];
 				mailArgs[ResourceData.ReadInt32(6452)] = this.client.Config.EmailAccount;
 				mailArgs[ResourceData.ReadInt32(6456)] = text;
 				this.Log(mailFormat, mailArgs);
 				this.client.SendAdminEmail(text, "");
 				TaskFactory factory = Task.Factory;
-				if (worker == null)
-				{
-					worker = new Action(context.DispatchLostConnection);
-				}
-				factory.StartNew(worker);
+				factory.StartNew(new Action(context.DispatchLostConnection));
 			}
 			catch (Exception ex)
 			{
 				string format = StringTable.Get(8779);
-				object[] args = ObjectArrayFactory.CreateArray(ResourceData.ReadInt32(6460));
+				object[] args = new object[ResourceData.ReadInt32(6460)];
 				args[ResourceData.ReadInt32(6464)] = StringTable.Get(9779);
 				args[ResourceData.ReadInt32(6468)] = ex.Message;
 				args[ResourceData.ReadInt32(6472)] = ex.StackTrace;
@@ -207,7 +167,7 @@ namespace PluginHost
 			}
 			finally
 			{
-				this.Log(StringTable.Get(9784), ObjectArrayFactory.CreateArray(ResourceData.ReadInt32(6476)));
+				this.Log(StringTable.Get(9784), new object[ResourceData.ReadInt32(6476)]);
 				Thread.Sleep(ResourceData.ReadInt32(6480));
 				this.config = (Options)ResourceData.ReadInt32(6484);
 				base.Close();
@@ -215,19 +175,13 @@ namespace PluginHost
 		}
         private void OnKeepAlive(object sender, KeepAliveQQEventArgs e)
 		{
-			ThreadStart invoker = ThreadStartHolder.Worker;
-			Action worker = ActionCache.Instance;
 			MainForm.KeepAliveDispatcher context = new MainForm.KeepAliveDispatcher();
 			context.Sender = sender;
 			context.Args = e;
 			context.Host = this;
 			if (base.InvokeRequired)
 			{
-				if (invoker == null)
-				{
-					invoker = new ThreadStart(context.RelayKeepAlive);
-				}
-				base.BeginInvoke(invoker);
+				base.BeginInvoke(new ThreadStart(context.RelayKeepAlive));
 				return;
 			}
 			try
@@ -254,11 +208,7 @@ namespace PluginHost
 						else
 						{
 							TaskFactory factory = Task.Factory;
-							if (worker == null)
-							{
-								worker = new Action(context.DispatchKeepAlive);
-							}
-							factory.StartNew(worker);
+							factory.StartNew(new Action(context.DispatchKeepAlive));
 						}
 					}
 				}
@@ -266,7 +216,7 @@ namespace PluginHost
 			catch (Exception ex)
 			{
 				string format = StringTable.Get(8779);
-				object[] args = ObjectArrayFactory.CreateArray(ResourceData.ReadInt32(6508));
+				object[] args = new object[ResourceData.ReadInt32(6508)];
 				args[ResourceData.ReadInt32(6512)] = StringTable.Get(9803);
 				args[ResourceData.ReadInt32(6516)] = ex.Message;
 				args[ResourceData.ReadInt32(6520)] = ex.StackTrace;
@@ -291,38 +241,27 @@ namespace PluginHost
 		}
         private void OnClusterAdminChanged(object sender, ClusterAdminChangedQQEventArgs e)
 		{
-			ThreadStart invoker = ThreadStartHolder.Worker;
-			Func<ClusterMember, bool> isSelf = ClusterMemberPredicateCache.Instance;
-			Action worker = ActionCache.Instance;
 			MainForm.ClusterAdminDispatcher context = new MainForm.ClusterAdminDispatcher();
 			context.Sender = sender;
 			context.Args = e;
 			context.Host = this;
 			if (base.InvokeRequired)
 			{
-				if (invoker == null)
-				{
-					invoker = new ThreadStart(context.RelayClusterAdminChanged);
-				}
-				base.BeginInvoke(invoker);
+				base.BeginInvoke(new ThreadStart(context.RelayClusterAdminChanged));
 				return;
 			}
 			try
 			{
 				string format = StringTable.Get(9872);
-				object[] args = ObjectArrayFactory.CreateArray(ResourceData.ReadInt32(6532));
+				object[] args = new object[ResourceData.ReadInt32(6532)];
 				args[ResourceData.ReadInt32(6536)] = context.Args.ClusterMember;
 				args[ResourceData.ReadInt32(6540)] = context.Args.Cluster;
 				args[ResourceData.ReadInt32(6544)] = (context.Args.ClusterMember != null) ? context.Args.ClusterMember.IsAdmin().ToString() : StringTable.Get(9917);
 				this.Log(format, args);
                 Cluster cluster = context.Args.Cluster;
-                ListViewItem listViewItem = ListViewItemTryCaster.TryCast(cluster.Tag);
+                ListViewItem listViewItem = cluster.Tag as ListViewItem;
 				List<ClusterMember> members = cluster.members;
-				if (isSelf == null)
-				{
-					isSelf = new Func<ClusterMember, bool>(IsSelfClusterMember);
-				}
-				ClusterMember clusterMember = members.FirstOrDefault(isSelf);
+				ClusterMember clusterMember = members.FirstOrDefault(IsSelfClusterMember);
 				if (listViewItem != null && (cluster.Creator == this.client.User.QQ || (clusterMember != null && clusterMember.IsAdmin())))
 				{
 					listViewItem.SubItems[ResourceData.ReadInt32(6548)].Text = StringTable.Get(9922);
@@ -335,16 +274,12 @@ namespace PluginHost
 					}
 				}
 				TaskFactory factory = Task.Factory;
-				if (worker == null)
-				{
-					worker = new Action(context.DispatchClusterAdminChanged);
-				}
-				factory.StartNew(worker);
+				factory.StartNew(new Action(context.DispatchClusterAdminChanged));
 			}
 			catch (Exception ex)
 			{
 				string format = StringTable.Get(8779);
-				object[] args = ObjectArrayFactory.CreateArray(ResourceData.ReadInt32(6556));
+				object[] args = new object[ResourceData.ReadInt32(6556)];
 				args[ResourceData.ReadInt32(6560)] = StringTable.Get(9928);
 				args[ResourceData.ReadInt32(6564)] = ex.Message;
 				args[ResourceData.ReadInt32(6568)] = ex.StackTrace;
@@ -353,25 +288,19 @@ namespace PluginHost
 		}
         private void OnCardChanged(object sender, CardChangedQQEventArgs e)
 		{
-			ThreadStart invoker = ThreadStartHolder.Worker;
-			Action worker = ActionCache.Instance;
 			MainForm.CardChangedDispatcher context = new MainForm.CardChangedDispatcher();
 			context.Sender = sender;
 			context.Args = e;
 			context.Host = this;
 			if (base.InvokeRequired)
 			{
-				if (invoker == null)
-				{
-					invoker = new ThreadStart(context.RelayCardChanged);
-				}
-				base.BeginInvoke(invoker);
+				base.BeginInvoke(new ThreadStart(context.RelayCardChanged));
 				return;
 			}
 			try
 			{
 				string format = StringTable.Get(9941);
-				object[] args = ObjectArrayFactory.CreateArray(ResourceData.ReadInt32(6572));
+				object[] args = new object[ResourceData.ReadInt32(6572)];
 				args[ResourceData.ReadInt32(6576)] = context.Args.ClusterMember;
 				args[ResourceData.ReadInt32(6580)] = context.Args.Cluster;
 				args[ResourceData.ReadInt32(6584)] = context.Args.ClusterMember.Card;
@@ -379,16 +308,12 @@ namespace PluginHost
 				args[ResourceData.ReadInt32(6592)] = context.Args.IsRobot;
 				this.Log(format, args);
 				TaskFactory factory = Task.Factory;
-				if (worker == null)
-				{
-					worker = new Action(context.DispatchCardChanged);
-				}
-				factory.StartNew(worker);
+				factory.StartNew(new Action(context.DispatchCardChanged));
 			}
 			catch (Exception ex)
 			{
 				string format = StringTable.Get(8779);
-				object[] args = ObjectArrayFactory.CreateArray(ResourceData.ReadInt32(6596));
+				object[] args = new object[ResourceData.ReadInt32(6596)];
 				args[ResourceData.ReadInt32(6600)] = StringTable.Get(9998);
 				args[ResourceData.ReadInt32(6604)] = ex.Message;
 				args[ResourceData.ReadInt32(6608)] = ex.StackTrace;

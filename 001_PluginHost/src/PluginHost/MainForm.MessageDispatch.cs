@@ -43,7 +43,7 @@ namespace PluginHost {
                         if (this.Args.Cancel) {
                             // Builds the format arguments for the cancellation log entry, holding
                             // the cancelling plugin's name.
-                            object[] cancelArgs = ObjectArrayFactory.CreateArray(ResourceData.ReadInt32(15764));
+                            object[] cancelArgs = new object[ResourceData.ReadInt32(15764)];
                             cancelArgs[ResourceData.ReadInt32(15768)] = this.Host.loadedPlugins[c].PluginName;
                             this.Host.Log(StringTable.GetString(32196), cancelArgs);
                             break;
@@ -52,8 +52,8 @@ namespace PluginHost {
                         // A failure in either handler of one plugin is logged and does not stop
                         // the walk. The entry holds the plugin joined with a StringTable text, the
                         // exception message and the stack trace.
-                        object[] errorArgs = ObjectArrayFactory.CreateArray(ResourceData.ReadInt32(15772));
-                        errorArgs[ResourceData.ReadInt32(15776)] = ObjectPairConcatenator.ConcatTwoObjects(this.Host.loadedPlugins[c], StringTable.GetString(10162));
+                        object[] errorArgs = new object[ResourceData.ReadInt32(15772)];
+                        errorArgs[ResourceData.ReadInt32(15776)] = string.Concat(this.Host.loadedPlugins[c], StringTable.GetString(10162));
                         errorArgs[ResourceData.ReadInt32(15780)] = exc.Message;
                         errorArgs[ResourceData.ReadInt32(15784)] = exc.StackTrace;
                         this.Host.Log(StringTable.GetString(8779), errorArgs);
@@ -88,16 +88,16 @@ namespace PluginHost {
                         }
 
                         if (this.Args.Cancel) {
-                            object[] cancelArgs = ObjectArrayFactory.CreateArray(ResourceData.ReadInt32(15796));
+                            object[] cancelArgs = new object[ResourceData.ReadInt32(15796)];
                             cancelArgs[ResourceData.ReadInt32(15800)] = this.Owner.loadedPlugins[c].PluginName;
                             this.Owner.Log(StringTable.GetString(32196), cancelArgs);
                             break;
                         }
                     } catch (System.Exception exc) {
-                        object[] errorArgs = ObjectArrayFactory.CreateArray(ResourceData.ReadInt32(15804));
+                        object[] errorArgs = new object[ResourceData.ReadInt32(15804)];
                         // This error entry differs from the other dispatchers only in the
                         // StringTable text joined to the plugin.
-                        errorArgs[ResourceData.ReadInt32(15808)] = ObjectPairConcatenator.ConcatTwoObjects(this.Owner.loadedPlugins[c], StringTable.GetString(10054));
+                        errorArgs[ResourceData.ReadInt32(15808)] = string.Concat(this.Owner.loadedPlugins[c], StringTable.GetString(10054));
                         errorArgs[ResourceData.ReadInt32(15812)] = exc.Message;
                         errorArgs[ResourceData.ReadInt32(15816)] = exc.StackTrace;
                         this.Owner.Log(StringTable.GetString(8779), errorArgs);
@@ -128,14 +128,14 @@ namespace PluginHost {
                         }
 
                         if (this.Args.Cancel) {
-                            object[] cancelArgs = ObjectArrayFactory.CreateArray(ResourceData.ReadInt32(15828));
+                            object[] cancelArgs = new object[ResourceData.ReadInt32(15828)];
                             cancelArgs[ResourceData.ReadInt32(15832)] = this.Owner.loadedPlugins[c].PluginName;
                             this.Owner.Log(StringTable.GetString(32196), cancelArgs);
                             break;
                         }
                     } catch (System.Exception exc) {
-                        object[] errorArgs = ObjectArrayFactory.CreateArray(ResourceData.ReadInt32(15836));
-                        errorArgs[ResourceData.ReadInt32(15840)] = ObjectPairConcatenator.ConcatTwoObjects(this.Owner.loadedPlugins[c], StringTable.GetString(10342));
+                        object[] errorArgs = new object[ResourceData.ReadInt32(15836)];
+                        errorArgs[ResourceData.ReadInt32(15840)] = string.Concat(this.Owner.loadedPlugins[c], StringTable.GetString(10342));
                         errorArgs[ResourceData.ReadInt32(15844)] = exc.Message;
                         errorArgs[ResourceData.ReadInt32(15848)] = exc.StackTrace;
                         this.Owner.Log(StringTable.GetString(8779), errorArgs);
@@ -196,14 +196,14 @@ namespace PluginHost {
                         }
 
                         if (this.Args.Cancel) {
-                            object[] cancelArgs = ObjectArrayFactory.CreateArray(ResourceData.ReadInt32(15860));
+                            object[] cancelArgs = new object[ResourceData.ReadInt32(15860)];
                             cancelArgs[ResourceData.ReadInt32(15864)] = this.Owner.loadedPlugins[c].PluginName;
                             this.Owner.Log(StringTable.GetString(32196), cancelArgs);
                             break;
                         }
                     } catch (System.Exception exc) {
-                        object[] errorArgs = ObjectArrayFactory.CreateArray(ResourceData.ReadInt32(15868));
-                        errorArgs[ResourceData.ReadInt32(15872)] = ObjectPairConcatenator.ConcatTwoObjects(this.Owner.loadedPlugins[c], StringTable.GetString(10526));
+                        object[] errorArgs = new object[ResourceData.ReadInt32(15868)];
+                        errorArgs[ResourceData.ReadInt32(15872)] = string.Concat(this.Owner.loadedPlugins[c], StringTable.GetString(10526));
                         errorArgs[ResourceData.ReadInt32(15876)] = exc.Message;
                         errorArgs[ResourceData.ReadInt32(15880)] = exc.StackTrace;
                         this.Owner.Log(StringTable.GetString(8779), errorArgs);
@@ -258,14 +258,14 @@ namespace PluginHost {
                         }
 
                         if (this.Args.Cancel) {
-                            object[] cancelArgs = ObjectArrayFactory.CreateArray(ResourceData.ReadInt32(15892));
+                            object[] cancelArgs = new object[ResourceData.ReadInt32(15892)];
                             cancelArgs[ResourceData.ReadInt32(15896)] = this.Owner.loadedPlugins[i].PluginName;
                             this.Owner.Log(StringTable.GetString(32196), cancelArgs);
                             break;
                         }
                     } catch (System.Exception exc) {
-                        object[] errorArgs = ObjectArrayFactory.CreateArray(ResourceData.ReadInt32(15900));
-                        errorArgs[ResourceData.ReadInt32(15904)] = ObjectPairConcatenator.ConcatTwoObjects(this.Owner.loadedPlugins[i], StringTable.GetString(32547));
+                        object[] errorArgs = new object[ResourceData.ReadInt32(15900)];
+                        errorArgs[ResourceData.ReadInt32(15904)] = string.Concat(this.Owner.loadedPlugins[i], StringTable.GetString(32547));
                         errorArgs[ResourceData.ReadInt32(15908)] = exc.Message;
                         errorArgs[ResourceData.ReadInt32(15912)] = exc.StackTrace;
                         this.Owner.Log(StringTable.GetString(8779), errorArgs);

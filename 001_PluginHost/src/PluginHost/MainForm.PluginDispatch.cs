@@ -53,7 +53,7 @@ namespace PluginHost
                             // The array length and the slot it is filled at are both read from
                             // ResourceData, and the slot holds the PluginName of the add-on that
                             // cancelled.
-                            object[] logArgs = ObjectArrayFactory.CreateArray(ResourceData.ReadInt32(15348));
+                            object[] logArgs = new object[ResourceData.ReadInt32(15348)];
                             logArgs[ResourceData.ReadInt32(15352)] = Host.loadedPlugins[index].PluginName;
                             host.Log(format, logArgs);
                             // This leaves the loop without advancing, so no later add-on is
@@ -69,11 +69,10 @@ namespace PluginHost
                         // The error format comes from a different StringTable entry than the one
                         // the other Dispatch methods in this file use for failures.
                         string format = StringTable.GetString(32219);
-                        object[] logArgs = ObjectArrayFactory.CreateArray(ResourceData.ReadInt32(15356));
-                        // The first slot gets the add-on object joined with a table string by
-                        // ObjectPairConcatenator.ConcatTwoObjects, not its PluginName, unlike the
-                        // cancellation entry.
-                        logArgs[ResourceData.ReadInt32(15360)] = ObjectPairConcatenator.ConcatTwoObjects(Host.loadedPlugins[index], StringTable.GetString(32534));
+                        object[] logArgs = new object[ResourceData.ReadInt32(15356)];
+                        // The first slot gets the add-on object joined with a table string, not
+                        // its PluginName, unlike the cancellation entry.
+                        logArgs[ResourceData.ReadInt32(15360)] = string.Concat(Host.loadedPlugins[index], StringTable.GetString(32534));
                         logArgs[ResourceData.ReadInt32(15364)] = ex.Message;
                         logArgs[ResourceData.ReadInt32(15368)] = ex.StackTrace;
                         // The exception is only logged here, so a failing add-on never stops the
@@ -157,7 +156,7 @@ namespace PluginHost
                         {
                             MainForm host = Host;
                             string format = StringTable.GetString(32196);
-                            object[] logArgs = ObjectArrayFactory.CreateArray(ResourceData.ReadInt32(15380));
+                            object[] logArgs = new object[ResourceData.ReadInt32(15380)];
                             logArgs[ResourceData.ReadInt32(15384)] = Host.loadedPlugins[index].PluginName;
                             host.Log(format, logArgs);
                             break;
@@ -167,11 +166,11 @@ namespace PluginHost
                     {
                         MainForm host = Host;
                         string format = StringTable.GetString(8779);
-                        object[] logArgs = ObjectArrayFactory.CreateArray(ResourceData.ReadInt32(15388));
+                        object[] logArgs = new object[ResourceData.ReadInt32(15388)];
                         // The StringTable entry added to the add-on object differs per dispatcher,
                         // while the format comes from the entry shared by the other failure logs
                         // here.
-                        logArgs[ResourceData.ReadInt32(15392)] = ObjectPairConcatenator.ConcatTwoObjects(Host.loadedPlugins[index], StringTable.GetString(9447));
+                        logArgs[ResourceData.ReadInt32(15392)] = string.Concat(Host.loadedPlugins[index], StringTable.GetString(9447));
                         logArgs[ResourceData.ReadInt32(15396)] = ex.Message;
                         logArgs[ResourceData.ReadInt32(15400)] = ex.StackTrace;
                         host.Log(format, logArgs);
@@ -220,7 +219,7 @@ namespace PluginHost
                         {
                             MainForm host = Host;
                             string format = StringTable.GetString(32196);
-                            object[] logArgs = ObjectArrayFactory.CreateArray(ResourceData.ReadInt32(15412));
+                            object[] logArgs = new object[ResourceData.ReadInt32(15412)];
                             logArgs[ResourceData.ReadInt32(15416)] = Host.loadedPlugins[index].PluginName;
                             host.Log(format, logArgs);
                             break;
@@ -230,8 +229,8 @@ namespace PluginHost
                     {
                         MainForm host = Host;
                         string format = StringTable.GetString(8779);
-                        object[] logArgs = ObjectArrayFactory.CreateArray(ResourceData.ReadInt32(15420));
-                        logArgs[ResourceData.ReadInt32(15424)] = ObjectPairConcatenator.ConcatTwoObjects(Host.loadedPlugins[index], StringTable.GetString(9518));
+                        object[] logArgs = new object[ResourceData.ReadInt32(15420)];
+                        logArgs[ResourceData.ReadInt32(15424)] = string.Concat(Host.loadedPlugins[index], StringTable.GetString(9518));
                         logArgs[ResourceData.ReadInt32(15428)] = ex.Message;
                         logArgs[ResourceData.ReadInt32(15432)] = ex.StackTrace;
                         host.Log(format, logArgs);
@@ -281,7 +280,7 @@ namespace PluginHost
                         {
                             MainForm host = Host;
                             string format = StringTable.GetString(32196);
-                            object[] logArgs = ObjectArrayFactory.CreateArray(ResourceData.ReadInt32(15444));
+                            object[] logArgs = new object[ResourceData.ReadInt32(15444)];
                             logArgs[ResourceData.ReadInt32(15448)] = Host.loadedPlugins[index].PluginName;
                             host.Log(format, logArgs);
                             break;
@@ -291,8 +290,8 @@ namespace PluginHost
                     {
                         MainForm host = Host;
                         string format = StringTable.GetString(8779);
-                        object[] logArgs = ObjectArrayFactory.CreateArray(ResourceData.ReadInt32(15452));
-                        logArgs[ResourceData.ReadInt32(15456)] = ObjectPairConcatenator.ConcatTwoObjects(Host.loadedPlugins[index], StringTable.GetString(9576));
+                        object[] logArgs = new object[ResourceData.ReadInt32(15452)];
+                        logArgs[ResourceData.ReadInt32(15456)] = string.Concat(Host.loadedPlugins[index], StringTable.GetString(9576));
                         logArgs[ResourceData.ReadInt32(15460)] = ex.Message;
                         logArgs[ResourceData.ReadInt32(15464)] = ex.StackTrace;
                         host.Log(format, logArgs);
@@ -340,7 +339,7 @@ namespace PluginHost
                         {
                             MainForm host = Host;
                             string format = StringTable.GetString(32196);
-                            object[] logArgs = ObjectArrayFactory.CreateArray(ResourceData.ReadInt32(15476));
+                            object[] logArgs = new object[ResourceData.ReadInt32(15476)];
                             logArgs[ResourceData.ReadInt32(15480)] = Host.loadedPlugins[index].PluginName;
                             host.Log(format, logArgs);
                             break;
@@ -350,8 +349,8 @@ namespace PluginHost
                     {
                         MainForm host = Host;
                         string format = StringTable.GetString(8779);
-                        object[] logArgs = ObjectArrayFactory.CreateArray(ResourceData.ReadInt32(15484));
-                        logArgs[ResourceData.ReadInt32(15488)] = ObjectPairConcatenator.ConcatTwoObjects(Host.loadedPlugins[index], StringTable.GetString(9641));
+                        object[] logArgs = new object[ResourceData.ReadInt32(15484)];
+                        logArgs[ResourceData.ReadInt32(15488)] = string.Concat(Host.loadedPlugins[index], StringTable.GetString(9641));
                         logArgs[ResourceData.ReadInt32(15492)] = ex.Message;
                         logArgs[ResourceData.ReadInt32(15496)] = ex.StackTrace;
                         host.Log(format, logArgs);
@@ -398,7 +397,7 @@ namespace PluginHost
                         {
                             MainForm host = Host;
                             string format = StringTable.GetString(32196);
-                            object[] logArgs = ObjectArrayFactory.CreateArray(ResourceData.ReadInt32(15508));
+                            object[] logArgs = new object[ResourceData.ReadInt32(15508)];
                             logArgs[ResourceData.ReadInt32(15512)] = Host.loadedPlugins[index].PluginName;
                             host.Log(format, logArgs);
                             break;
@@ -408,8 +407,8 @@ namespace PluginHost
                     {
                         MainForm host = Host;
                         string format = StringTable.GetString(8779);
-                        object[] logArgs = ObjectArrayFactory.CreateArray(ResourceData.ReadInt32(15516));
-                        logArgs[ResourceData.ReadInt32(15520)] = ObjectPairConcatenator.ConcatTwoObjects(Host.loadedPlugins[index], StringTable.GetString(9650));
+                        object[] logArgs = new object[ResourceData.ReadInt32(15516)];
+                        logArgs[ResourceData.ReadInt32(15520)] = string.Concat(Host.loadedPlugins[index], StringTable.GetString(9650));
                         logArgs[ResourceData.ReadInt32(15524)] = ex.Message;
                         logArgs[ResourceData.ReadInt32(15528)] = ex.StackTrace;
                         host.Log(format, logArgs);

@@ -21,8 +21,8 @@ namespace PluginHost
         {
             if (pluginList.SelectedItems.Count > 0)
             {
-                Plugin plugin = PluginTryCaster.TryCast(pluginList.SelectedItems[0].Tag);
-                if (DllPluginTryCaster.TryCast(plugin) != null)
+                Plugin plugin = pluginList.SelectedItems[0].Tag as Plugin;
+                if (plugin is DLLPlugin)
                 {
                     DialogResult result1 = MessageBox.Show(Language.Strings.MessageBox_文件已损坏);
                     return;
@@ -68,7 +68,7 @@ namespace PluginHost
             {
                 try
                 {
-                    Plugin plg = PluginTryCaster.TryCast(pluginList.Items[i].Tag);
+                    Plugin plg = pluginList.Items[i].Tag as Plugin;
                     List<string> files = plg.DeleteImage();
                     if (files != null && files.Count > 0)
                     {
@@ -121,7 +121,7 @@ namespace PluginHost
             {
                 try
                 {
-                    Plugin plg = PluginTryCaster.TryCast(pluginList.Items[i].Tag);
+                    Plugin plg = pluginList.Items[i].Tag as Plugin;
                     List<string> files = plg.DeleteAudio();
                     if (files != null && files.Count > 0)
                     {

@@ -337,7 +337,7 @@ namespace PluginHost
                 string format = StringTable.GetString(6335);
                 // Both the array length and the two slot indices come from ResourceData, so the
                 // format's placeholders and these slots must agree on position.
-                object[] args = ObjectArrayFactory.CreateArray(ResourceData.ReadInt32(12952));
+                object[] args = new object[ResourceData.ReadInt32(12952)];
                 args[ResourceData.ReadInt32(12956)] = ex.Message;
                 args[ResourceData.ReadInt32(12960)] = ex.StackTrace;
                 // The exception's message and stack trace go into the log through the same Log
