@@ -48,19 +48,19 @@ namespace AboutForms
                 System.Drawing.GraphicsUnit.Point, ((byte)(134)));
             textBoxAbout.Location = new System.Drawing.Point(0, 0);
             textBoxAbout.Multiline = true;
-            textBoxAbout.Name = "_QQ1um8e4HfZa";
+            textBoxAbout.Name = "textBoxAbout";
             textBoxAbout.ReadOnly = true;
             textBoxAbout.ScrollBars = System.Windows.Forms.ScrollBars.Vertical;
             textBoxAbout.Size = new System.Drawing.Size(632, 247);
             textBoxAbout.TabIndex = 0;
-            textBoxAbout.Text = resources.GetString("_QQ1um8e4Hf.Text");
+            textBoxAbout.Text = resources.GetString("textBoxAbout.Text");
             //AboutForm
             AutoScaleDimensions = new System.Drawing.SizeF(6F, 12F);
             AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             ClientSize = new System.Drawing.Size(632, 247);
             Controls.Add(textBoxAbout);
             Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
-            Name = "_QQ1um8e4H";
+            Name = "AboutForm";
             StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
             Text = "作者：王小明";
             Load += AboutForm_Load;
