@@ -167,11 +167,11 @@ namespace PluginHost
             if (!string.IsNullOrWhiteSpace(txtSendClusterMessage.Text))
             {
                 string s = client.SendClusterMessage(cluster.ExternalId, txtSendClusterMessage.Text);
-                DialogResult dr = MessageBox.Show("发送成功");
+                MessageBox.Show("发送成功");
             }
             else
             {
-                DialogResult dr = MessageBox.Show("发送内容为空");
+                MessageBox.Show("发送内容为空");
             }
         }
 

@@ -32,12 +32,12 @@ namespace PluginHost
 				if (MessageBox.Show(string.Format(StringTable.Get(5169), this.clearComboBox.SelectedIndex), StringTable.Get(5224), MessageBoxButtons.YesNo) == DialogResult.Yes)
 				{
 					int count = Dapper.ValdaRioDb.ClearExtcredits((long)this.clearComboBox.SelectedIndex);
-					DialogResult DialogResult = MessageBox.Show(string.Format(StringTable.Get(5229), count));
+					MessageBox.Show(string.Format(StringTable.Get(5229), count));
 				}
 			}
 			else
 			{
-				DialogResult DialogResult2 = MessageBox.Show(StringTable.Get(5258));
+				MessageBox.Show(StringTable.Get(5258));
 			}
 		}
 
@@ -54,17 +54,17 @@ namespace PluginHost
 						// The source is passed as an int and the target is cast to long. The
 						// returned count goes straight into the report message.
 						int count = Dapper.ValdaRioDb.CopyExtcredits(this.sourceComboBox.SelectedIndex, (long)this.targetComboBox.SelectedIndex);
-						DialogResult DialogResult = MessageBox.Show(string.Format(StringTable.Get(5382), count));
+						MessageBox.Show(string.Format(StringTable.Get(5382), count));
 					}
 				}
 				else
 				{
-					DialogResult DialogResult2 = MessageBox.Show(StringTable.Get(5258));
+					MessageBox.Show(StringTable.Get(5258));
 				}
 			}
 			else
 			{
-				DialogResult DialogResult3 = MessageBox.Show(StringTable.Get(5258));
+				MessageBox.Show(StringTable.Get(5258));
 			}
 		}
 

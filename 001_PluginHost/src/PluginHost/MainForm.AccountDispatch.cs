@@ -134,15 +134,15 @@ namespace PluginHost {
         private void AddMessageItem(string plugin) {
             var integer = categoryComboBox.Items.Add(plugin);
         }
-        private static void AppendLogFile(object rzd) {
+        private static void AppendLogFile(object text) {
             var file = Util.MapPath(@"\logs\", true);
             var now = DateTime.Now;
             var filePath = Path.Combine(file, now.ToString("yyyy-MM-dd") + ".log");
-            lock (eventLock) File.AppendAllText(filePath, rzd.ToString());
+            lock (eventLock) File.AppendAllText(filePath, text.ToString());
         }
 
-        private static void SetAutoLogin(Account k0) {
-            k0.AutoLogin = true;
+        private static void SetAutoLogin(Account account) {
+            account.AutoLogin = true;
         }
         private void AddStatusItem(string plugin) {
             var integer = categoryComboBox.Items.Add(plugin);

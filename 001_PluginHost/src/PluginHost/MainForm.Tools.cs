@@ -24,7 +24,7 @@ namespace PluginHost
                 Plugin plugin = pluginList.SelectedItems[0].Tag as Plugin;
                 if (plugin is DLLPlugin)
                 {
-                    DialogResult result1 = MessageBox.Show(Language.Strings.MessageBox_文件已损坏);
+                    MessageBox.Show(Language.Strings.MessageBox_文件已损坏);
                     return;
                 }
                 SaveFileDialog dialog = new SaveFileDialog();
@@ -34,7 +34,7 @@ namespace PluginHost
                     byte[] data = File.ReadAllBytes(Util.MapFile(string.Concat(Language.Strings.MessageBox_Plugin_Real, plugin.FileName)));
                     byte[] ret = Aes.Create().CreateEncryptor(new byte[16], new byte[16]).TransformFinalBlock(data, 0, data.Length);
                     File.WriteAllBytes(dialog.FileName, ret);
-                    System.Windows.Forms.DialogResult result2 = MessageBox.Show(Language.Strings.MessageBox_SaveComplete);
+                    MessageBox.Show(Language.Strings.MessageBox_SaveComplete);
                 }
             }
         }
@@ -109,8 +109,7 @@ namespace PluginHost
                 }
             }
 
-            DialogResult v =
-                MessageBox.Show(string.Format(Language.Strings.MessageBox_ClearInfo2, moved, p));
+            MessageBox.Show(string.Format(Language.Strings.MessageBox_ClearInfo2, moved, p));
         }
         private void CleanAudio(object sender, EventArgs e)
         {
@@ -135,9 +134,9 @@ namespace PluginHost
                     sb.AppendFormat(Language.Strings.MessageBox_EncounterError, pluginList.Items[i].SubItems[1].Text,ex.Message);
                 }
             }
-            string str2 = Util.MapPath(Language.Strings.DefaultPath_音频缓存, true);
-            string[] col2 = Directory.GetFiles(str2);
-            int length = col2.Length;
+            string audioDir = Util.MapPath(Language.Strings.DefaultPath_音频缓存, true);
+            string[] audioFiles = Directory.GetFiles(audioDir);
+            int length = audioFiles.Length;
             int count = ret.Count;
             string format = Language.Strings.MessageBox_ClearInfo;
             if (MessageBox.Show(string.Format(format, length, count, sb, string.Join("\n", col)),
@@ -151,19 +150,17 @@ namespace PluginHost
                     string.Concat(Language.Strings.DefaultPath_已删除音频, DateTime.Now.ToString("yyyy-MM-dd HH-mm-ss")),
                     true);
             int moved = 0;
-            string[] array = col2;
-            for (int i = 0; i < array.Length; i++)
+            for (int i = 0; i < audioFiles.Length; i++)
             {
-                string str4 = array[i];
-                string fileName = Path.GetFileName(str4);
+                string file = audioFiles[i];
+                string fileName = Path.GetFileName(file);
                 if (!ret.Contains(fileName))
                 {
-                    File.Move(str4, Path.Combine(toPath, fileName));
+                    File.Move(file, Path.Combine(toPath, fileName));
                     moved++;
                 }
             }
-            DialogResult v =
-                MessageBox.Show(string.Format(Language.Strings.MessageBox_ClearInfo2, moved, toPath));
+            MessageBox.Show(string.Format(Language.Strings.MessageBox_ClearInfo2, moved, toPath));
         }
 
         private void CopySelected(object sender, EventArgs e)
@@ -175,8 +172,7 @@ namespace PluginHost
             }
             Clipboard.Clear();
             Clipboard.SetText(string.Join("\n", list));
-            DialogResult v =
-                MessageBox.Show(string.Format(Language.Strings.MessageBox_CopyToClipboard, this.friendList.SelectedItems.Count));
+            MessageBox.Show(string.Format(Language.Strings.MessageBox_CopyToClipboard, this.friendList.SelectedItems.Count));
         }
         
         
@@ -203,8 +199,7 @@ namespace PluginHost
         }
         private void ShowAbout(object sender, MouseEventArgs e)
         {
-            DialogResult v =
-                MessageBox.Show(Language.Strings.MessageBox_NullInfo);
+            MessageBox.Show(Language.Strings.MessageBox_NullInfo);
         }
         private void OpenAdminForm(object sender, EventArgs e)
         {

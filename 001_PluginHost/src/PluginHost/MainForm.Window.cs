@@ -192,7 +192,7 @@ namespace PluginHost
                     {
                         if (!_Plugin.Author.Equals(Crypto.Decrypt("19aFTK56ZE7IbD/ZNO+O0DOG4RCi8JQSAFOeMcJURzNYgRjgLJ4AyIv4UtZ9k16BMF9h5b==", DefaultKeys.LicenseKey), StringComparison.InvariantCultureIgnoreCase))
                         {
-                            DialogResult dr = MessageBox.Show(Crypto.Decrypt("OFSoDeX24DypmuNHaE/O4K0pmB9u2pbgYiBHiCcV/YFnOpOIhdqyCcFKJS2W/bAHdDlIg9oFTP+zPw3S7gEzi/5K0klqC76K", DefaultKeys.LicenseKey));
+                            MessageBox.Show(Crypto.Decrypt("OFSoDeX24DypmuNHaE/O4K0pmB9u2pbgYiBHiCcV/YFnOpOIhdqyCcFKJS2W/bAHdDlIg9oFTP+zPw3S7gEzi/5K0klqC76K", DefaultKeys.LicenseKey));
                             return;
                         }
                     }
@@ -230,7 +230,7 @@ namespace PluginHost
                                 {
                                     // No plugin was found in the assembly, so a message is shown
                                     // and the method returns without saving.
-                                    DialogResult dr = MessageBox.Show(Crypto.Decrypt("OvNVtpD/1X5JOG4AwF570EZ+HYgeAbqJEQBrhK0VQdl5RJZgQ/KU1DdUPu6CJYFtMLt9E9qtNZUJCZv8wx29kX==", DefaultKeys.LicenseKey));
+                                    MessageBox.Show(Crypto.Decrypt("OvNVtpD/1X5JOG4AwF570EZ+HYgeAbqJEQBrhK0VQdl5RJZgQ/KU1DdUPu6CJYFtMLt9E9qtNZUJCZv8wx29kX==", DefaultKeys.LicenseKey));
                                     return;
                                 }
                             }
@@ -261,7 +261,7 @@ namespace PluginHost
                     catch (Exception ex)
                     {
                         // The error is shown, and control still reaches SavePluginList below.
-                        DialogResult dr = MessageBox.Show(string.Format(Crypto.Decrypt("P5VKUza7B9D2y/ISm1kxtZBYjO8ndzrPS+Mjv+JeMGiZQehlsi6U9mE2v9u8wu2GEYidgjQeUymdi08tKvPEqR==", DefaultKeys.LicenseKey), ex.Message));
+                        MessageBox.Show(string.Format(Crypto.Decrypt("P5VKUza7B9D2y/ISm1kxtZBYjO8ndzrPS+Mjv+JeMGiZQehlsi6U9mE2v9u8wu2GEYidgjQeUymdi08tKvPEqR==", DefaultKeys.LicenseKey), ex.Message));
                     }
                 }
                 else
@@ -285,7 +285,7 @@ namespace PluginHost
                     }
                     catch (Exception ex)
                     {
-                        DialogResult dr = MessageBox.Show(string.Format(Crypto.Decrypt("LdN1RR33Pfv/pAGe6wMrJQmk0hbFl5onLKyz/j3sgr/Vn/imEqKwM7/HV9CnwOLwOHWcG18t9OXmhj9u+8waEt==", DefaultKeys.LicenseKey), ex.Message));
+                        MessageBox.Show(string.Format(Crypto.Decrypt("LdN1RR33Pfv/pAGe6wMrJQmk0hbFl5onLKyz/j3sgr/Vn/imEqKwM7/HV9CnwOLwOHWcG18t9OXmhj9u+8waEt==", DefaultKeys.LicenseKey), ex.Message));
                     }
                     #endregion
                 }
@@ -295,7 +295,7 @@ namespace PluginHost
             }
             catch (Exception ex)
             {
-                DialogResult dr = MessageBox.Show(string.Format(Crypto.Decrypt("P5VKUza7B9D2y/ISm1kxtZBYjO8ndzrPS+Mjv+JeMGiZQehlsi6U9mE2v9u8wu2GEYidgjQeUymdi08tKvPEqR==", DefaultKeys.LicenseKey), ex.Message, ex.StackTrace));
+                MessageBox.Show(string.Format(Crypto.Decrypt("P5VKUza7B9D2y/ISm1kxtZBYjO8ndzrPS+Mjv+JeMGiZQehlsi6U9mE2v9u8wu2GEYidgjQeUymdi08tKvPEqR==", DefaultKeys.LicenseKey), ex.Message, ex.StackTrace));
             }
         }
         private void OnFormClosing(object sender, FormClosingEventArgs e)
@@ -349,7 +349,7 @@ namespace PluginHost
                 }
                 catch (Exception ex)
                 {
-                    DialogResult dr = MessageBox.Show(string.Format(Crypto.Decrypt("P5VKUza7B9D2y/ISm1kxtZBYjO8ndzrPS+Mjv+JeMGiZQehlsi6U9mE2v9u8wu2GEYidgjQeUymdi08tKvPEqR==", DefaultKeys.LicenseKey), ex.Message, ex.StackTrace));
+                    MessageBox.Show(string.Format(Crypto.Decrypt("P5VKUza7B9D2y/ISm1kxtZBYjO8ndzrPS+Mjv+JeMGiZQehlsi6U9mE2v9u8wu2GEYidgjQeUymdi08tKvPEqR==", DefaultKeys.LicenseKey), ex.Message, ex.StackTrace));
                 }
             }
             finally
@@ -369,7 +369,7 @@ namespace PluginHost
             }
             catch (Exception ex)
             {
-                DialogResult dr = MessageBox.Show(string.Format(Crypto.Decrypt("P5VKUza7B9D2y/ISm1kxtZBYjO8ndzrPS+Mjv+JeMGiZQehlsi6U9mE2v9u8wu2GEYidgjQeUymdi08tKvPEqR==", DefaultKeys.LicenseKey), ex.Message, ex.StackTrace));
+                MessageBox.Show(string.Format(Crypto.Decrypt("P5VKUza7B9D2y/ISm1kxtZBYjO8ndzrPS+Mjv+JeMGiZQehlsi6U9mE2v9u8wu2GEYidgjQeUymdi08tKvPEqR==", DefaultKeys.LicenseKey), ex.Message, ex.StackTrace));
             }
         }
         private void OnPluginDoubleClick(object sender, EventArgs e)
@@ -393,7 +393,7 @@ namespace PluginHost
             }
             catch (Exception ex)
             {
-                DialogResult dr = MessageBox.Show(string.Format(Crypto.Decrypt("P5VKUza7B9D2y/ISm1kxtZBYjO8ndzrPS+Mjv+JeMGiZQehlsi6U9mE2v9u8wu2GEYidgjQeUymdi08tKvPEqR==", DefaultKeys.LicenseKey), ex.Message, ex.StackTrace));
+                MessageBox.Show(string.Format(Crypto.Decrypt("P5VKUza7B9D2y/ISm1kxtZBYjO8ndzrPS+Mjv+JeMGiZQehlsi6U9mE2v9u8wu2GEYidgjQeUymdi08tKvPEqR==", DefaultKeys.LicenseKey), ex.Message, ex.StackTrace));
             }
         }
         private void OnEnableClick(object sender, EventArgs e)
@@ -411,7 +411,7 @@ namespace PluginHost
             }
             catch (Exception ex)
             {
-                DialogResult dr = MessageBox.Show(string.Format(Crypto.Decrypt("P5VKUza7B9D2y/ISm1kxtZBYjO8ndzrPS+Mjv+JeMGiZQehlsi6U9mE2v9u8wu2GEYidgjQeUymdi08tKvPEqR==", DefaultKeys.LicenseKey), ex.Message, ex.StackTrace));
+                MessageBox.Show(string.Format(Crypto.Decrypt("P5VKUza7B9D2y/ISm1kxtZBYjO8ndzrPS+Mjv+JeMGiZQehlsi6U9mE2v9u8wu2GEYidgjQeUymdi08tKvPEqR==", DefaultKeys.LicenseKey), ex.Message, ex.StackTrace));
             }
         }
         private void OnDragEnter(object sender, DragEventArgs e)
@@ -423,7 +423,7 @@ namespace PluginHost
             }
             catch (Exception ex)
             {
-                DialogResult dr = MessageBox.Show(string.Format(Crypto.Decrypt("P5VKUza7B9D2y/ISm1kxtZBYjO8ndzrPS+Mjv+JeMGiZQehlsi6U9mE2v9u8wu2GEYidgjQeUymdi08tKvPEqR==", DefaultKeys.LicenseKey), ex.Message, ex.StackTrace));
+                MessageBox.Show(string.Format(Crypto.Decrypt("P5VKUza7B9D2y/ISm1kxtZBYjO8ndzrPS+Mjv+JeMGiZQehlsi6U9mE2v9u8wu2GEYidgjQeUymdi08tKvPEqR==", DefaultKeys.LicenseKey), ex.Message, ex.StackTrace));
             }
         }
         private void OnDragOver(object sender, DragEventArgs e)
@@ -442,7 +442,7 @@ namespace PluginHost
             }
             catch (Exception ex)
             {
-                DialogResult dr = MessageBox.Show(string.Format(Crypto.Decrypt("P5VKUza7B9D2y/ISm1kxtZBYjO8ndzrPS+Mjv+JeMGiZQehlsi6U9mE2v9u8wu2GEYidgjQeUymdi08tKvPEqR==", DefaultKeys.LicenseKey), ex.Message, ex.StackTrace));
+                MessageBox.Show(string.Format(Crypto.Decrypt("P5VKUza7B9D2y/ISm1kxtZBYjO8ndzrPS+Mjv+JeMGiZQehlsi6U9mE2v9u8wu2GEYidgjQeUymdi08tKvPEqR==", DefaultKeys.LicenseKey), ex.Message, ex.StackTrace));
             }
         }
         private void OnDragDrop(object sender, DragEventArgs e)
@@ -474,7 +474,7 @@ namespace PluginHost
             }
             catch (Exception ex)
             {
-                DialogResult dr = MessageBox.Show(string.Format(Crypto.Decrypt("P5VKUza7B9D2y/ISm1kxtZBYjO8ndzrPS+Mjv+JeMGiZQehlsi6U9mE2v9u8wu2GEYidgjQeUymdi08tKvPEqR==", DefaultKeys.LicenseKey), ex.Message, ex.StackTrace));
+                MessageBox.Show(string.Format(Crypto.Decrypt("P5VKUza7B9D2y/ISm1kxtZBYjO8ndzrPS+Mjv+JeMGiZQehlsi6U9mE2v9u8wu2GEYidgjQeUymdi08tKvPEqR==", DefaultKeys.LicenseKey), ex.Message, ex.StackTrace));
             }
         }
         private void OnTrayIconShow(object sender, EventArgs e)
@@ -490,7 +490,7 @@ namespace PluginHost
             }
             catch (Exception ex)
             {
-                DialogResult dr = MessageBox.Show(string.Format(Crypto.Decrypt("P5VKUza7B9D2y/ISm1kxtZBYjO8ndzrPS+Mjv+JeMGiZQehlsi6U9mE2v9u8wu2GEYidgjQeUymdi08tKvPEqR==", DefaultKeys.LicenseKey), ex.Message, ex.StackTrace));
+                MessageBox.Show(string.Format(Crypto.Decrypt("P5VKUza7B9D2y/ISm1kxtZBYjO8ndzrPS+Mjv+JeMGiZQehlsi6U9mE2v9u8wu2GEYidgjQeUymdi08tKvPEqR==", DefaultKeys.LicenseKey), ex.Message, ex.StackTrace));
             }
         }
         private void OnTrayIconClick(object sender, MouseEventArgs e)
@@ -505,7 +505,7 @@ namespace PluginHost
             }
             catch (Exception ex)
             {
-                DialogResult dr = MessageBox.Show(string.Format(Crypto.Decrypt("P5VKUza7B9D2y/ISm1kxtZBYjO8ndzrPS+Mjv+JeMGiZQehlsi6U9mE2v9u8wu2GEYidgjQeUymdi08tKvPEqR==", DefaultKeys.LicenseKey), ex.Message, ex.StackTrace));
+                MessageBox.Show(string.Format(Crypto.Decrypt("P5VKUza7B9D2y/ISm1kxtZBYjO8ndzrPS+Mjv+JeMGiZQehlsi6U9mE2v9u8wu2GEYidgjQeUymdi08tKvPEqR==", DefaultKeys.LicenseKey), ex.Message, ex.StackTrace));
             }
         }
         private void OnResize(object sender, EventArgs e)
@@ -523,7 +523,7 @@ namespace PluginHost
             }
             catch (Exception ex)
             {
-                DialogResult dr = MessageBox.Show(string.Format(Crypto.Decrypt("P5VKUza7B9D2y/ISm1kxtZBYjO8ndzrPS+Mjv+JeMGiZQehlsi6U9mE2v9u8wu2GEYidgjQeUymdi08tKvPEqR==", DefaultKeys.LicenseKey), ex.Message, ex.StackTrace));
+                MessageBox.Show(string.Format(Crypto.Decrypt("P5VKUza7B9D2y/ISm1kxtZBYjO8ndzrPS+Mjv+JeMGiZQehlsi6U9mE2v9u8wu2GEYidgjQeUymdi08tKvPEqR==", DefaultKeys.LicenseKey), ex.Message, ex.StackTrace));
             }
         }
         private void OnExitClick(object sender, EventArgs e)
@@ -536,7 +536,7 @@ namespace PluginHost
             }
             catch (Exception ex)
             {
-                DialogResult dr = MessageBox.Show(string.Format(Crypto.Decrypt("P5VKUza7B9D2y/ISm1kxtZBYjO8ndzrPS+Mjv+JeMGiZQehlsi6U9mE2v9u8wu2GEYidgjQeUymdi08tKvPEqR==", DefaultKeys.LicenseKey), ex.Message, ex.StackTrace));
+                MessageBox.Show(string.Format(Crypto.Decrypt("P5VKUza7B9D2y/ISm1kxtZBYjO8ndzrPS+Mjv+JeMGiZQehlsi6U9mE2v9u8wu2GEYidgjQeUymdi08tKvPEqR==", DefaultKeys.LicenseKey), ex.Message, ex.StackTrace));
             }
         }
         private void OnSaveAccountsClick(object sender, EventArgs e)
@@ -547,11 +547,11 @@ namespace PluginHost
                 // is reported.
                 client.Config.Accounts.ForEach(SetAutoLogin);
                 ((PluginConfig)client.Config).Save();
-                DialogResult dr = MessageBox.Show("保存成功");
+                MessageBox.Show("保存成功");
             }
             catch (Exception ex)
             {
-                DialogResult dr = MessageBox.Show(string.Format(Crypto.Decrypt("P5VKUza7B9D2y/ISm1kxtZBYjO8ndzrPS+Mjv+JeMGiZQehlsi6U9mE2v9u8wu2GEYidgjQeUymdi08tKvPEqR==", DefaultKeys.LicenseKey), ex.Message, ex.StackTrace));
+                MessageBox.Show(string.Format(Crypto.Decrypt("P5VKUza7B9D2y/ISm1kxtZBYjO8ndzrPS+Mjv+JeMGiZQehlsi6U9mE2v9u8wu2GEYidgjQeUymdi08tKvPEqR==", DefaultKeys.LicenseKey), ex.Message, ex.StackTrace));
             }
         }
         private void OnFormLoad(object sender, EventArgs e)

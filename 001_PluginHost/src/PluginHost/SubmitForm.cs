@@ -39,17 +39,17 @@ namespace PluginHost
             // reported, and each check returns before any network work.
             if (string.IsNullOrWhiteSpace(titleTextBox.Text))
             {
-                DialogResult result = MessageBox.Show((string) StringTable.Get(4358));
+                MessageBox.Show(StringTable.Get(4358));
                 return;
             }
             if (string.IsNullOrWhiteSpace(qqNumberTextBox.Text))
             {
-                DialogResult result = MessageBox.Show((string) StringTable.Get(4369));
+                MessageBox.Show(StringTable.Get(4369));
                 return;
             }
             if (string.IsNullOrWhiteSpace(moduleTextBox.Text))
             {
-                DialogResult result = MessageBox.Show((string) StringTable.Get(4380));
+                MessageBox.Show(StringTable.Get(4380));
                 return;
             }
             try
@@ -62,18 +62,18 @@ namespace PluginHost
                 // catch runs.
                 using (System.Net.WebClient webClient = new ValdaRio.Framework.Utils.HttpWebClient())
                 {
-                    webClient.Headers.Add((string) StringTable.Get(4391), (string) StringTable.Get(4416));
-                    var response = webClient.UploadData((string) StringTable.Get(4435), (string) StringTable.Get(4508), System.Text.Encoding.UTF8.GetBytes(json));
+                    webClient.Headers.Add(StringTable.Get(4391), StringTable.Get(4416));
+                    var response = webClient.UploadData(StringTable.Get(4435), StringTable.Get(4508), System.Text.Encoding.UTF8.GetBytes(json));
                 }
-                DialogResult result = MessageBox.Show((string) StringTable.Get(4517));
+                MessageBox.Show(StringTable.Get(4517));
                 Close();
             }
             catch (Exception ex)
             {
                 // Catches any exception from serializing or uploading. The form stays open so the
                 // user can resubmit.
-                ValdaRio.Framework.Utils.QQLog.Error((string) StringTable.Get(4562), ex);
-                DialogResult result = MessageBox.Show((string) StringTable.Get(4575));
+                ValdaRio.Framework.Utils.QQLog.Error(StringTable.Get(4562), ex);
+                MessageBox.Show(StringTable.Get(4575));
             }
         }
 
@@ -84,7 +84,7 @@ namespace PluginHost
                 pluginId = plugin.PluginId;
                 // Replaces any existing details text with a template filled with the plugin's name
                 // and author.
-                detailTextBox.Text = string.Format((string) StringTable.Get(4584), (object) plugin.PluginName, (object) plugin.Author);
+                detailTextBox.Text = string.Format(StringTable.Get(4584), plugin.PluginName, plugin.Author);
             }
         }
     }

@@ -72,18 +72,18 @@ namespace PluginHost
 				MessageBox.Show(e.Error.Message);
 				return;
 			}
-			string text = Path.Combine(this.TmpPath, this.TmpFile);
-			string text2 = Path.Combine(this.TmpPath, this.plugin.FileName);
-			if (File.Exists(text2))
+			string downloadedPath = Path.Combine(this.TmpPath, this.TmpFile);
+			string pluginPath = Path.Combine(this.TmpPath, this.plugin.FileName);
+			if (File.Exists(pluginPath))
 			{
-				File.Delete(text2);
+				File.Delete(pluginPath);
 			}
-			File.Move(text, text2);
-			if (text2.EndsWith(".zip", StringComparison.CurrentCulture))
+			File.Move(downloadedPath, pluginPath);
+			if (pluginPath.EndsWith(".zip", StringComparison.CurrentCulture))
 			{
 				ReadOptions readOptions = new ReadOptions();
 				readOptions.Encoding = Encoding.Default;
-				using (ZipFile zipFile = ZipFile.Read(text2, readOptions))
+				using (ZipFile zipFile = ZipFile.Read(pluginPath, readOptions))
 				{
 					zipFile.ExtractAll(Util.MapPath("\\", true), ExtractExistingFileAction.OverwriteSilently);
 				}

@@ -52,15 +52,15 @@ namespace ValdaRio.Forms
                     if (userPluginFile != null)
                     {
                         // Only the name part is kept, so the file stays in the download folder.
-                        string text2 = Path.Combine(pluginDir, Path.GetFileName(userPluginFile.File));
-                        if (File.Exists(text2))
+                        string pluginFile = Path.Combine(pluginDir, Path.GetFileName(userPluginFile.File));
+                        if (File.Exists(pluginFile))
                         {
-                            File.Delete(text2);
+                            File.Delete(pluginFile);
                         }
-                        WebClient webClient2 = new WebClient();
-                        webClient2.DownloadFileCompleted += new AsyncCompletedEventHandler(OnDownloadCompleted);
+                        WebClient webClient = new WebClient();
+                        webClient.DownloadFileCompleted += new AsyncCompletedEventHandler(OnDownloadCompleted);
                         Uri address = new Uri(PluginConfig.Load().ServiceUrl(string.Format("http://market.example/ReleaseFiles/Plugins/{0}", FileId)));
-                        webClient2.DownloadFileAsync(address, text2, text2);
+                        webClient.DownloadFileAsync(address, pluginFile, pluginFile);
                         return;
                     }
                 }
@@ -83,15 +83,15 @@ namespace ValdaRio.Forms
                     if (userPluginFile != null)
                     {
                         // Only the name part is kept, so the file stays in the download folder.
-                        string text2 = Path.Combine(pluginDir, Path.GetFileName(userPluginFile.File));
-                        if (File.Exists(text2))
+                        string pluginFile = Path.Combine(pluginDir, Path.GetFileName(userPluginFile.File));
+                        if (File.Exists(pluginFile))
                         {
-                            File.Delete(text2);
+                            File.Delete(pluginFile);
                         }
-                        WebClient webClient2 = new WebClient();
-                        webClient2.DownloadFileCompleted += new AsyncCompletedEventHandler(OnDownloadCompleted);
+                        WebClient webClient = new WebClient();
+                        webClient.DownloadFileCompleted += new AsyncCompletedEventHandler(OnDownloadCompleted);
                         Uri address = new Uri(PluginConfig.Load().ServiceUrl(string.Format("http://market.example/ReleaseFiles/Plugins/{0}", id)));
-                        webClient2.DownloadFileAsync(address, text2, text2);
+                        webClient.DownloadFileAsync(address, pluginFile, pluginFile);
                         return;
                     }
                 }
