@@ -102,7 +102,7 @@ namespace PluginHost
             {
                 // Each admin is written with a comma in front, so two admins A and B give ",A,B"
                 // with a leading comma.
-                if (c.IsAdmin()) sb.AppendFormat(",{0}", (object)c.ToString());
+                if (c.IsAdmin()) sb.AppendFormat(",{0}", c.ToString());
             });
             // This is null when no member matches the creator. string.Format then prints the owner
             // field as empty.

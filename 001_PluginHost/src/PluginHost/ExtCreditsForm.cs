@@ -31,7 +31,7 @@ namespace PluginHost
 			{
 				if (MessageBox.Show(string.Format(StringTable.Get(5169), this.clearComboBox.SelectedIndex), StringTable.Get(5224), MessageBoxButtons.YesNo) == DialogResult.Yes)
 				{
-					int count = Dapper.ValdaRioDb.ClearExtcredits((long)this.clearComboBox.SelectedIndex);
+					int count = Dapper.ValdaRioDb.ClearExtcredits(this.clearComboBox.SelectedIndex);
 					MessageBox.Show(string.Format(StringTable.Get(5229), count));
 				}
 			}
@@ -53,7 +53,7 @@ namespace PluginHost
 					{
 						// The source is passed as an int and the target is cast to long. The
 						// returned count goes straight into the report message.
-						int count = Dapper.ValdaRioDb.CopyExtcredits(this.sourceComboBox.SelectedIndex, (long)this.targetComboBox.SelectedIndex);
+						int count = Dapper.ValdaRioDb.CopyExtcredits(this.sourceComboBox.SelectedIndex, this.targetComboBox.SelectedIndex);
 						MessageBox.Show(string.Format(StringTable.Get(5382), count));
 					}
 				}

@@ -1,9 +1,9 @@
 /*
- * The handlers that the constructor hooks and no other part holds: the licence answer, login and
- * friend status, signatures, refused group joins, verify images and the sign-in itself, each
- * following OnCardChanged: back onto the UI thread, log the event, hand it to the plugins on a
- * task. Also the admin chat commands and the plugin update check, and the missing halves of the
- * context classes.
+ * Handlers that the constructor hooks: the licence answer, login and friend status, signatures,
+ * refused group joins, verify images and the sign-in itself, each following OnCardChanged: back
+ * onto the UI thread, log the event, hand it to the plugins on a task. Also the admin chat
+ * commands, the plugin update check, the login-status context's relay and the verify-image
+ * context's dispatch.
  */
 using System;
 using System.Collections.Generic;

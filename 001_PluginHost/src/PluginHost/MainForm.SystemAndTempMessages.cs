@@ -106,7 +106,7 @@ namespace PluginHost
                                         signatureFriend = signatureItem.Tag as Friend;
                                         // The value is boxed before ToString, so the column shows
                                         // the type's own string form.
-                                        signatureItem.SubItems[ResourceData.ReadInt32(6844)].Text = ((object)signatureFriend.Signature).ToString();
+                                        signatureItem.SubItems[ResourceData.ReadInt32(6844)].Text = signatureFriend.Signature.ToString();
                                     }
                                 }
                                 finally
@@ -128,7 +128,7 @@ namespace PluginHost
                                     {
                                         statusItem = (ListViewItem)statusEnumerator.Current;
                                         statusFriend = statusItem.Tag as Friend;
-                                        statusItem.SubItems[ResourceData.ReadInt32(6848)].Text = ((object)statusFriend.QQStatus).ToString();
+                                        statusItem.SubItems[ResourceData.ReadInt32(6848)].Text = statusFriend.QQStatus.ToString();
                                     }
                                 }
                                 finally
@@ -182,7 +182,7 @@ namespace PluginHost
                                                 string logText = "机器人自动退出群时结果";
                                                 Log(logText, new object[]{
                                             cluster,
-                                            (object)client.Config.OtherQQRobots[scan.RobotIndex]});
+                                            client.Config.OtherQQRobots[scan.RobotIndex]});
                                                 // Returning here skips creating the row. The finally
                                                 // block still releases clusterListLock.
                                                 return;
