@@ -34,7 +34,7 @@ namespace PluginHost {
         }
 
         private static DateTime GetLastTime(Dapper.Account c) { return c.LastTime; }
-        private bool MatchesCurrentUser(Account c) { return c.QQ != client.User.QQ; }
+        private bool IsOtherAccount(Account c) { return c.QQ != client.User.QQ; }
         private bool IsSelfClusterMember(ClusterMember c) {
             return c.QQ == client.User.QQ;
         }
@@ -46,15 +46,15 @@ namespace PluginHost {
         #region Process & Property Listener &  Timer
         private void RelaunchWithLogin() {
             Thread.Sleep(6000);
-            var debug = Process.Start(Util.MapFile(@"\QQ.exe"), string.Format("/param:L{0}Len{1}", client.User.QQ, Util.ToHex(client.User.md5_1, "", "32")));
-            var r = client.Logout();
+            Process.Start(Util.MapFile(@"\QQ.exe"), string.Format("/param:L{0}Len{1}", client.User.QQ, Util.ToHex(client.User.md5_1, "", "32")));
+            client.Logout();
             Environment.Exit(0);
         }
 
         private void RelaunchAndShowLogin() {
             Thread.Sleep(2000);
-            var r = client.Logout();
-            var debug = Process.Start(Util.MapFile(@"\QQ.exe"), string.Format("/param:L{0}Len{1}", client.User.QQ, Util.ToHex(client.User.md5_1, "", "32")));
+            client.Logout();
+            Process.Start(Util.MapFile(@"\QQ.exe"), string.Format("/param:L{0}Len{1}", client.User.QQ, Util.ToHex(client.User.md5_1, "", "32")));
             config = default(Options);
             Environment.Exit(0);
         }
@@ -107,7 +107,7 @@ namespace PluginHost {
             var listViewItem = new System.Windows.Forms.ListViewItem(array);
             listViewItem.Tag = c;
             c.Tag = listViewItem;
-            var listViewitemCollection = clusterList.Items.Add(listViewItem);
+            clusterList.Items.Add(listViewItem);
         }
 
         /// <summary>
@@ -123,16 +123,16 @@ namespace PluginHost {
             var listViewItem = new System.Windows.Forms.ListViewItem(array);
             listViewItem.Tag = c;
             c.Tag = listViewItem;
-            var listViewitemCollection = friendList.Items.Add(listViewItem);
+            friendList.Items.Add(listViewItem);
         }
         #endregion
 
         #region Combobox
         private void AddFileNameItem(string plugin) {
-            var integer = fileComboBox.Items.Add(Path.GetFileName(plugin));
+            fileComboBox.Items.Add(Path.GetFileName(plugin));
         }
         private void AddMessageItem(string plugin) {
-            var integer = categoryComboBox.Items.Add(plugin);
+            categoryComboBox.Items.Add(plugin);
         }
         private static void AppendLogFile(object text) {
             var file = Util.MapPath(@"\logs\", true);
@@ -144,8 +144,8 @@ namespace PluginHost {
         private static void SetAutoLogin(Account account) {
             account.AutoLogin = true;
         }
-        private void AddStatusItem(string plugin) {
-            var integer = categoryComboBox.Items.Add(plugin);
+        private void AddStatusItem(string keyword) {
+            categoryComboBox.Items.Add(keyword);
         }
         #endregion
 

@@ -233,12 +233,7 @@ namespace PluginHost {
 				
 				// An exception thrown inside the started task is captured by that task, not by
 				// this catch block, and the task is not awaited.
-				var factory = System.Threading.Tasks.Task.
-				
-				Factory;
-				
-				var task = 
-				factory.StartNew(new System.Action(closure.DispatchClusterIM));
+				System.Threading.Tasks.Task.Factory.StartNew(new System.Action(closure.DispatchClusterIM));
 				
 				
 				
@@ -418,11 +413,7 @@ namespace PluginHost {
 				
 				// Messages with no reply go to the closure's DispatchNormalIM on a thread-pool
 				// task.
-				var factory = System.Threading.Tasks.Task.
-				
-				Factory;
-				var task = 
-				factory.StartNew(new System.Action(closure.DispatchNormalIM));
+				System.Threading.Tasks.Task.Factory.StartNew(new System.Action(closure.DispatchNormalIM));
 				
 				
 				

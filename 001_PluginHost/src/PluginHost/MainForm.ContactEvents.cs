@@ -226,11 +226,7 @@ namespace PluginHost
 		private void SwitchToLatestAccount()
 		{
 			    List<Account> accounts = this.client.Config.Accounts;
-			    if (MainForm.accountLastLoginSelector == null)
-			    {
-				    MainForm.accountLastLoginSelector = new Func<Account, DateTime>(GetLastTime);
-			    }
-			    Account account = accounts.OrderByDescending(MainForm.accountLastLoginSelector).FirstOrDefault(MatchesCurrentUser);
+			    Account account = accounts.OrderByDescending(GetLastTime).FirstOrDefault(IsOtherAccount);
 			    if (account != null)
 			    {
 				    this.client.Logout();

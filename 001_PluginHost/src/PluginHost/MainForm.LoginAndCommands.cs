@@ -21,8 +21,6 @@ namespace PluginHost
 {
 	internal sealed partial class MainForm : ValdaRio.Forms.FormBase
 	{
-		private static Func<Dapper.Account, DateTime> accountLastLoginSelector;
-
 		private sealed partial class LoginStatusContext
 		{
 			public MainForm Host;

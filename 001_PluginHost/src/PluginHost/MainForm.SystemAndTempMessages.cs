@@ -41,7 +41,6 @@ namespace PluginHost
                 bool lockTaken;
                 ThreadStart forward;
                 Func<ValdaRio.Framework.Entities.Cluster, bool> matchesCluster;
-                Func<ValdaRio.Framework.Entities.ClusterMember, bool> isOwnMember;
                 SystemMessageContext context;
                 // The context carries sender, args and the form. Delegates built from it, such as
                 // matchesCluster and the forward call, read these values instead of the method's
@@ -174,7 +173,7 @@ namespace PluginHost
                                             // B.
                                             if (cluster != null && cluster.members.FirstOrDefault(isOtherRobot) != null)
                                             {
-                                                string exitResult = client.ExitCluster(((Cluster)cluster).ExternalId);
+                                                string exitResult = client.ExitCluster(cluster.ExternalId);
                                                 // The Contains check before Add records each
                                                 // external id once, even when the same cluster is
                                                 // joined and left again.
@@ -200,10 +199,10 @@ namespace PluginHost
                                     if (clusterItem == null)
                                     {
                                         clusterItem = new ListViewItem(new string[]{
-                                            ((Cluster)cluster).ExternalId.ToString(),
-                                            ((Cluster)cluster).Name,
+                                            cluster.ExternalId.ToString(),
+                                            cluster.Name,
                                             cluster.members.Count.ToString(),
-                                            ((Cluster)cluster).Creator.ToString(),
+                                            cluster.Creator.ToString(),
                                             ""});
                                         clusterItem.Tag = cluster;
                                         cluster.Tag = clusterItem;
@@ -212,12 +211,11 @@ namespace PluginHost
                                     // Rewriting columns 0 to 3 updates the name, member count and
                                     // creator of a row that already existed. For a new row they
                                     // get the same values again.
-                                    clusterItem.SubItems[0].Text = ((Cluster)cluster).ExternalId.ToString();
-                                    clusterItem.SubItems[1].Text = ((Cluster)cluster).Name;
+                                    clusterItem.SubItems[0].Text = cluster.ExternalId.ToString();
+                                    clusterItem.SubItems[1].Text = cluster.Name;
                                     clusterItem.SubItems[2].Text = cluster.members.Count.ToString();
-                                    clusterItem.SubItems[3].Text = ((Cluster)cluster).Creator.ToString();
-                                    isOwnMember = new Func<ValdaRio.Framework.Entities.ClusterMember, bool>(IsOwnClusterMember);
-                                    ownMember = cluster.members.FirstOrDefault(isOwnMember);
+                                    clusterItem.SubItems[3].Text = cluster.Creator.ToString();
+                                    ownMember = cluster.members.FirstOrDefault(IsOwnClusterMember);
                                     // Column 4 is "True" when the logged-in account created the
                                     // cluster, even if IsOwnClusterMember finds no member.
                                     // Otherwise it depends on that member's IsAdmin.
@@ -305,7 +303,7 @@ namespace PluginHost
                 dispatch = new Action(dispatcher.DispatchReceiveTempIM);
                 // StartNew returns at once. The catch below only sees exceptions raised before the
                 // task is scheduled, not ones thrown inside DispatchReceiveTempIM.
-                var task = factory.StartNew(dispatch);
+                factory.StartNew(dispatch);
             }
             catch (Exception ex)
             {
@@ -373,7 +371,7 @@ namespace PluginHost
                 route = new Action(dispatcher.RouteSubjectIM);
                 // Routing runs on a thread-pool task, so the UI thread is free again as soon as
                 // the task is queued.
-                var task = factory.StartNew(route);
+                factory.StartNew(route);
             }
             catch (Exception ex)
             {
