@@ -95,7 +95,7 @@ namespace PluginHost
 		/// </summary>
 		/// <param name="c">插件文件名</param>
 		/// <returns>是否阻拦加载插件，True：阻拦；False：不阻拦</returns>
-		private bool IsPluginListed(string c)
+		private bool IsPluginListed(string fileName)
 		{
 			// Matching is by exact, case-sensitive bare file name, so a configured name with a
 			// subfolder matches the same file found by discovery; rows whose Tag is not a Plugin
@@ -106,7 +106,7 @@ namespace PluginHost
 
 				if (p != null)
 				{
-					if (Path.GetFileName(p.FileName).Equals(Path.GetFileName(c)))
+					if (Path.GetFileName(p.FileName).Equals(Path.GetFileName(fileName)))
 					{
 						return true;
 					}
@@ -299,18 +299,18 @@ namespace PluginHost
 		/// <summary>
 		/// 获取插件对应的类型信息
 		/// </summary>
-		/// <param name="c">Assembly对象</param>
+		/// <param name="assembly">Assembly对象</param>
 		/// <returns></returns>
-		private ValdaRio.Framework.SDK.Plugin FindPluginInAssembly(Assembly c)
+		private ValdaRio.Framework.SDK.Plugin FindPluginInAssembly(Assembly assembly)
 		{
 			try
 			{
-				if (c != null)
+				if (assembly != null)
 				{
 					// If GetTypes throws on unloadable types, the catch logs and null is returned;
 					// only the first subclass is used, and it needs a public parameterless
 					// constructor.
-					Type[] ta = c.GetTypes();
+					Type[] ta = assembly.GetTypes();
 					foreach (Type item in ta)
 					{
 						if (item.IsSubclassOf(typeof(ValdaRio.Framework.SDK.Plugin)))
@@ -333,23 +333,23 @@ namespace PluginHost
 		/// <summary>
 		/// 加载程序集
 		/// </summary>
-		/// <param name="c">插件路径文件</param>
+		/// <param name="path">插件路径文件</param>
 		/// <returns>Assembly:如果c不是程序集文件返回空</returns>
-		private Assembly LoadAssemblyFromFile(string c)
+		private Assembly LoadAssemblyFromFile(string path)
 		{
 			var r = default(Assembly);
 
 			try
 			{
-				if (!string.IsNullOrWhiteSpace(c))
+				if (!string.IsNullOrWhiteSpace(path))
 				{
-					if (File.Exists(c))
+					if (File.Exists(path))
 					{
 						// An .eqq file is either a password-protected zip or an AES-encrypted
 						// assembly, and the value read by GetUInt decides which.
-						if (c.EndsWith(".eqq", StringComparison.OrdinalIgnoreCase))
+						if (path.EndsWith(".eqq", StringComparison.OrdinalIgnoreCase))
 						{
-							var dllFile = c;
+							var dllFile = path;
 							var origDLLBuffer = File.ReadAllBytes(dllFile);
 							var bufferOffset = origDLLBuffer.GetUInt(2, 0x3C);
 
@@ -386,10 +386,10 @@ namespace PluginHost
 								}
 							}
 						}
-						else if (c.EndsWith(".dll", StringComparison.OrdinalIgnoreCase))
+						else if (path.EndsWith(".dll", StringComparison.OrdinalIgnoreCase))
 						{
 							// Loading from a byte array means the file on disk is not kept open.
-							r = Assembly.Load(File.ReadAllBytes(c));
+							r = Assembly.Load(File.ReadAllBytes(path));
 						}
 					}
 				}
