@@ -37,23 +37,23 @@ namespace ClusterChatPackets
             if (FontStyle == null)//字体类型
                 FontStyle = new FontStyle();
 
-            PacketWriter qUser = new PacketWriter();
-            qUser.QDfCRuCjtP0((byte)t6ZzTOS4pV());
-            qUser.xcECRakoUFE(ewozMwJ0EP());
+            PacketWriter outer = new PacketWriter();
+            outer.QDfCRuCjtP0((byte)t6ZzTOS4pV());
+            outer.xcECRakoUFE(ewozMwJ0EP());
             // ClusterIm must be set before building, because it is read three times below.
-            PacketWriter buf0 = new PacketWriter();
-            buf0.dAACRxweFUy(new byte[2] { 0, 1 });//req类型
-            buf0.QDfCRuCjtP0(ClusterIm.oUFV8BU0vd()); //分片
-            buf0.QDfCRuCjtP0(ClusterIm.EiXVf9GTTf());
-            buf0.dAACRxweFUy(new byte[14] { 0, 0, 0, 0, 0, 0, 0x4D, 0x53, 0x47, 0, 0, 0, 0, 0 });//返回消息包头
-            buf0.aKACRAfnp2o(DateTime.Now);//时间
-            buf0.xcECRakoUFE(ContactId);
-            FontStyle.sAMhZ7jrpc(buf0);
-            buf0.dAACRxweFUy(ClusterIm.OmjVYpHB9g());
+            PacketWriter inner = new PacketWriter();
+            inner.dAACRxweFUy(new byte[2] { 0, 1 });//req类型
+            inner.QDfCRuCjtP0(ClusterIm.oUFV8BU0vd()); //分片
+            inner.QDfCRuCjtP0(ClusterIm.EiXVf9GTTf());
+            inner.dAACRxweFUy(new byte[14] { 0, 0, 0, 0, 0, 0, 0x4D, 0x53, 0x47, 0, 0, 0, 0, 0 });//返回消息包头
+            inner.aKACRAfnp2o(DateTime.Now);//时间
+            inner.xcECRakoUFE(ContactId);
+            FontStyle.sAMhZ7jrpc(inner);
+            inner.dAACRxweFUy(ClusterIm.OmjVYpHB9g());
             // The inner bytes are finished before being handed to xAVCRtKkOgX. The outer layout is
             // therefore the two header fields followed by the inner block.
-            qUser.xAVCRtKkOgX(buf0.JEFCRTtnyZJ());
-            return qUser.JEFCRTtnyZJ();
+            outer.xAVCRtKkOgX(inner.JEFCRTtnyZJ());
+            return outer.JEFCRTtnyZJ();
         }
     }
 }

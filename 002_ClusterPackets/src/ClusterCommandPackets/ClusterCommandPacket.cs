@@ -15,7 +15,7 @@ using System.Text;
 using ValdaRio.Framework;
 using ValdaRio.Framework.Entities;
 using ValdaRio.Framework.SDK;
-namespace G78cj5od2TyXKIHyJKZ
+namespace ClusterCommandPackets
 {
 	/// <summary>
 	/// Holds every parsed value as a plain field with a Get/Set pair; the fields are written only
@@ -88,89 +88,89 @@ namespace G78cj5od2TyXKIHyJKZ
 		{
 			return this.headerFlag;
 		}
-		public void SetHeaderFlag(byte a)
+		public void SetHeaderFlag(byte value)
 		{
-			this.headerFlag = a;
+			this.headerFlag = value;
 		}
 		public uint GetClusterId()
 		{
 			return this.clusterId;
 		}
-		public void SetClusterId(uint a)
+		public void SetClusterId(uint value)
 		{
-			this.clusterId = a;
+			this.clusterId = value;
 		}
 		public uint GetRequestId()
 		{
 			return this.requestId;
 		}
-		public void SetRequestId(uint a)
+		public void SetRequestId(uint value)
 		{
-			this.requestId = a;
+			this.requestId = value;
 		}
 		public uint GetSourceId()
 		{
 			return this.sourceId;
 		}
-		public void SetSourceId(uint a)
+		public void SetSourceId(uint value)
 		{
-			this.sourceId = a;
+			this.sourceId = value;
 		}
 		public byte[] GetToken()
 		{
 			return this.token;
 		}
-		public void SetToken(byte[] a)
+		public void SetToken(byte[] value)
 		{
-			this.token = a;
+			this.token = value;
 		}
 		public ushort GetMemberCount()
 		{
 			return this.memberCount;
 		}
-		public void SetMemberCount(ushort a)
+		public void SetMemberCount(ushort value)
 		{
-			this.memberCount = a;
+			this.memberCount = value;
 		}
 		public ClusterCommand GetCommand()
 		{
 			return this.command;
 		}
-		public void SetCommand(ClusterCommand a)
+		public void SetCommand(ClusterCommand value)
 		{
-			this.command = a;
+			this.command = value;
 		}
 		public AppearanceData GetResponder()
 		{
 			return this.responder;
 		}
-		public void SetResponder(AppearanceData a)
+		public void SetResponder(AppearanceData value)
 		{
-			this.responder = a;
+			this.responder = value;
 		}
 		public ClusterIM GetClusterMessage()
 		{
 			return this.clusterMessage;
 		}
-		public void SetClusterMessage(ClusterIM a)
+		public void SetClusterMessage(ClusterIM value)
 		{
-			this.clusterMessage = a;
+			this.clusterMessage = value;
 		}
 		public Friend GetCurrentFriend()
 		{
 			return this.currentFriend;
 		}
-		public void SetCurrentFriend(Friend a)
+		public void SetCurrentFriend(Friend value)
 		{
-			this.currentFriend = a;
+			this.currentFriend = value;
 		}
 		public string GetAnnouncement()
 		{
 			return this.announcement;
 		}
-		public void SetAnnouncement(string a)
+		public void SetAnnouncement(string value)
 		{
-			this.announcement = a;
+			this.announcement = value;
 		}
 		public uint QQ
 		{
@@ -187,33 +187,33 @@ namespace G78cj5od2TyXKIHyJKZ
 		{
 			return this.clusterName;
 		}
-		public void SetClusterName(string a)
+		public void SetClusterName(string value)
 		{
-			this.clusterName = a;
+			this.clusterName = value;
 		}
 		public ClusterMember GetCurrentMember()
 		{
 			return this.currentMember;
 		}
-		public void SetCurrentMember(ClusterMember a)
+		public void SetCurrentMember(ClusterMember value)
 		{
-			this.currentMember = a;
+			this.currentMember = value;
 		}
 		public Cluster GetCurrentCluster()
 		{
 			return this.currentCluster;
 		}
-		public void SetCurrentCluster(Cluster a)
+		public void SetCurrentCluster(Cluster value)
 		{
-			this.currentCluster = a;
+			this.currentCluster = value;
 		}
 		public ClusterMember GetOperatorMember()
 		{
 			return this.operatorMember;
 		}
-		public void SetOperatorMember(ClusterMember a)
+		public void SetOperatorMember(ClusterMember value)
 		{
-			this.operatorMember = a;
+			this.operatorMember = value;
 		}
 		/// <summary>
 		/// Only hands its arguments to the base class; nothing is parsed until JoaFJOige5o runs.
@@ -478,8 +478,8 @@ namespace G78cj5od2TyXKIHyJKZ
 						r.hLxCRkBGNsT();
 						// The byte just read is passed straight to gdGCRyemh2T when reading the
 						// location string.
-						byte ipType = r.hLxCRkBGNsT();
-						this.SetLocation(r.gdGCRyemh2T(ipType));
+						byte locationLen = r.hLxCRkBGNsT();
+						this.SetLocation(r.gdGCRyemh2T(locationLen));
 						// Each uint is widened to long for the IPAddress(long) constructor, which
 						// takes the lowest byte as the first octet, so 0x0100007F gives 127.0.0.1.
 						this.SetLocalAddress(new IPAddress((long)r.G9nCR52YiYJ()));
@@ -823,9 +823,9 @@ namespace G78cj5od2TyXKIHyJKZ
 		{
 			return this.counter;
 		}
-		public void SetCounter(uint a)
+		public void SetCounter(uint value)
 		{
-			this.counter = a;
+			this.counter = value;
 		}
 		/// <summary>
 		/// Set only by the NewClusterCreate branch, which also copies it into the stored record.
@@ -834,9 +834,9 @@ namespace G78cj5od2TyXKIHyJKZ
 		{
 			return this.senderQq;
 		}
-		public void SetSenderQq(uint a)
+		public void SetSenderQq(uint value)
 		{
-			this.senderQq = a;
+			this.senderQq = value;
 		}
 		/// <summary>
 		/// Empty rather than null when NewClusterCreate reads a zero title length.
@@ -845,17 +845,17 @@ namespace G78cj5od2TyXKIHyJKZ
 		{
 			return this.remark;
 		}
-		public void SetRemark(string a)
+		public void SetRemark(string value)
 		{
-			this.remark = a;
+			this.remark = value;
 		}
 		public string GetDescription()
 		{
 			return this.description;
 		}
-		public void SetDescription(string a)
+		public void SetDescription(string value)
 		{
-			this.description = a;
+			this.description = value;
 		}
 		/// <summary>
 		/// The same array is handed to the stored ClusterRecord through IAfGzOT1Th.
@@ -864,25 +864,25 @@ namespace G78cj5od2TyXKIHyJKZ
 		{
 			return this.image;
 		}
-		public void SetImage(byte[] a)
+		public void SetImage(byte[] value)
 		{
-			this.image = a;
+			this.image = value;
 		}
 		public string GetAlias()
 		{
 			return this.alias;
 		}
-		public void SetAlias(string a)
+		public void SetAlias(string value)
 		{
-			this.alias = a;
+			this.alias = value;
 		}
 		public byte[] GetExtraData()
 		{
 			return this.extraData;
 		}
-		public void SetExtraData(byte[] a)
+		public void SetExtraData(byte[] value)
 		{
-			this.extraData = a;
+			this.extraData = value;
 		}
 		/// <summary>
 		/// Read by the parser itself to decide whether an operator id follows.
@@ -891,17 +891,17 @@ namespace G78cj5od2TyXKIHyJKZ
 		{
 			return this.role;
 		}
-		public void SetRole(byte a)
+		public void SetRole(byte value)
 		{
-			this.role = a;
+			this.role = value;
 		}
 		public string GetLocation()
 		{
 			return this.location;
 		}
-		public void SetLocation(string a)
+		public void SetLocation(string value)
 		{
-			this.location = a;
+			this.location = value;
 		}
 		/// <summary>
 		/// Set, with the remote address, only by the TipOffPicSendPic2 branch.
@@ -910,17 +910,17 @@ namespace G78cj5od2TyXKIHyJKZ
 		{
 			return this.localAddress;
 		}
-		public void SetLocalAddress(IPAddress a)
+		public void SetLocalAddress(IPAddress value)
 		{
-			this.localAddress = a;
+			this.localAddress = value;
 		}
 		public IPAddress GetRemoteAddress()
 		{
 			return this.remoteAddress;
 		}
-		public void SetRemoteAddress(IPAddress a)
+		public void SetRemoteAddress(IPAddress value)
 		{
-			this.remoteAddress = a;
+			this.remoteAddress = value;
 		}
 		/// <summary>
 		/// For kick types 4 and 5 this body is also handed to the stored record.
@@ -929,25 +929,25 @@ namespace G78cj5od2TyXKIHyJKZ
 		{
 			return this.messageBody;
 		}
-		public void SetMessageBody(byte[] a)
+		public void SetMessageBody(byte[] value)
 		{
-			this.messageBody = a;
+			this.messageBody = value;
 		}
 		public byte[] GetMessageExtra()
 		{
 			return this.messageExtra;
 		}
-		public void SetMessageExtra(byte[] a)
+		public void SetMessageExtra(byte[] value)
 		{
-			this.messageExtra = a;
+			this.messageExtra = value;
 		}
 		public ClusterEventArgs GetClusterEvent()
 		{
 			return this.clusterEvent;
 		}
-		public void SetClusterEvent(ClusterEventArgs a)
+		public void SetClusterEvent(ClusterEventArgs value)
 		{
-			this.clusterEvent = a;
+			this.clusterEvent = value;
 		}
 		/// <summary>
 		/// Set for every MemberListSync packet, whatever its value.
@@ -956,9 +956,9 @@ namespace G78cj5od2TyXKIHyJKZ
 		{
 			return this.subCommand;
 		}
-		public void SetSubCommand(byte a)
+		public void SetSubCommand(byte value)
 		{
-			this.subCommand = a;
+			this.subCommand = value;
 		}
 		/// <summary>
 		/// Set only when MemberListSync carries sub-command 3.
@@ -967,9 +967,9 @@ namespace G78cj5od2TyXKIHyJKZ
 		{
 			return this.timestamp;
 		}
-		public void SetTimestamp(DateTime a)
+		public void SetTimestamp(DateTime value)
 		{
-			this.timestamp = a;
+			this.timestamp = value;
 		}
 		/// <summary>
 		/// When filled, the first entry is always the QQ read before the count, so the list holds

@@ -30,9 +30,9 @@ namespace ClusterJoinPackets
             return status;
         }
 
-        public void SetStatus(byte a)
+        public void SetStatus(byte value)
         {
-            status = a;
+            status = value;
         }
 
         public Cluster GetCluster()
@@ -40,9 +40,9 @@ namespace ClusterJoinPackets
             return cluster;
         }
 
-        public void SetCluster(Cluster a)
+        public void SetCluster(Cluster value)
         {
-            cluster = a;
+            cluster = value;
         }
 
         public uint GetClusterId()
@@ -50,9 +50,9 @@ namespace ClusterJoinPackets
             return clusterId;
         }
 
-        public void SetClusterId(uint a)
+        public void SetClusterId(uint value)
         {
-            clusterId = a;
+            clusterId = value;
         }
 
         public uint GetMemberId()
@@ -60,9 +60,9 @@ namespace ClusterJoinPackets
             return memberId;
         }
 
-        public void SetMemberId(uint a)
+        public void SetMemberId(uint value)
         {
-            memberId = a;
+            memberId = value;
         }
 
         public uint GetCapacity()
@@ -70,9 +70,9 @@ namespace ClusterJoinPackets
             return capacity;
         }
 
-        public void SetCapacity(uint a)
+        public void SetCapacity(uint value)
         {
-            capacity = a;
+            capacity = value;
         }
 
         public List<ClusterMember> GetMembers()
@@ -89,8 +89,8 @@ namespace ClusterJoinPackets
 
         #region Constructors
 
-        public ClusterJoinPacket(ServerPacketBase a)
-            : base(PacketKind.GetCluster, (ConnectionSender)a)
+        public ClusterJoinPacket(ServerPacketBase packet)
+            : base(PacketKind.GetCluster, (ConnectionSender)packet)
         {
         }
 

@@ -43,8 +43,8 @@ namespace ClusterPackets
 
         #region Constructors
 
-        public ClusterListPacket(QQClient a)
-            : base(a, PacketKind.GetClusterNameCards)
+        public ClusterListPacket(QQClient client)
+            : base(client, PacketKind.GetClusterNameCards)
         {
         }
 

@@ -12,13 +12,13 @@ namespace CounterPackets
             return counter;
         }
 
-        public void SetCounter(uint a)
+        public void SetCounter(uint value)
         {
-            counter = a;
+            counter = value;
         }
 
-        public CounterRequestPacket(QQClient a)
-            : base(a, PacketKind.Counter)
+        public CounterRequestPacket(QQClient client)
+            : base(client, PacketKind.Counter)
         {
         }
 

@@ -13,7 +13,7 @@ namespace ExclusionScoring {
         private int currentDoc;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public ExcludingScorer(Lucene.Net.Search.Scorer scorer, Lucene.Net.Search.DocIdSetIterator exclusion) : base((Lucene.Net.Search.Weight)null) {
+        public ExcludingScorer(Lucene.Net.Search.Scorer scorer, Lucene.Net.Search.DocIdSetIterator exclusion) : base(null) {
             // -1 means not yet positioned, and is what DocID reports before the first NextDoc or
             // Advance.
             currentDoc = -1;

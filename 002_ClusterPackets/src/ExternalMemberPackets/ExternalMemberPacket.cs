@@ -21,9 +21,9 @@ namespace ExternalMemberPackets
             return status;
         }
 
-        public void SetStatus(byte a)
+        public void SetStatus(byte value)
         {
-            status = a;
+            status = value;
         }
 
         public uint GetClusterId()
@@ -31,9 +31,9 @@ namespace ExternalMemberPackets
             return clusterId;
         }
 
-        public void SetClusterId(uint a)
+        public void SetClusterId(uint value)
         {
-            clusterId = a;
+            clusterId = value;
         }
 
         public uint ExternalId { get; set; }
@@ -43,17 +43,17 @@ namespace ExternalMemberPackets
             return memberEntry;
         }
 
-        public void SetMemberEntry(ExternalMember a)
+        public void SetMemberEntry(ExternalMember value)
         {
-            memberEntry = a;
+            memberEntry = value;
         }
 
         #endregion Properties
 
         #region Constructors
 
-        public ExternalMemberPacket(ServerPacketBase a)
-            : base(PacketKind.VerifySecurityQuestion, (ConnectionSender)a)
+        public ExternalMemberPacket(ServerPacketBase packet)
+            : base(PacketKind.VerifySecurityQuestion, (ConnectionSender)packet)
         {
         }
 
@@ -83,9 +83,9 @@ namespace ExternalMemberPackets
         /// RemoveAll predicate. It reads GetMemberEntry(), so it is only valid after
         /// SetMemberEntry.
         /// </summary>
-        private bool MatchesMemberEntry(ExternalMember a)
+        private bool MatchesMemberEntry(ExternalMember member)
         {
-            return a.GetFlag() == 512 && a.GetGroupId() == GetMemberEntry().GetGroupId() && a.GetUin() == GetMemberEntry().GetUin();
+            return member.GetFlag() == 512 && member.GetGroupId() == GetMemberEntry().GetGroupId() && member.GetUin() == GetMemberEntry().GetUin();
         }
 
         #endregion Operations

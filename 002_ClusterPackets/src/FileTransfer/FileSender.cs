@@ -1,4 +1,4 @@
-namespace FileTransfer2 {
+namespace FileTransfer {
   using System;
   using System.Text;
   using System.Security.Cryptography;
@@ -41,8 +41,8 @@ namespace FileTransfer2 {
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void SetResponseSignal(AutoResetEvent a) {
-      this.responseSignal = a;
+    public void SetResponseSignal(AutoResetEvent value) {
+      this.responseSignal = value;
     }
     
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -51,8 +51,8 @@ namespace FileTransfer2 {
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void SetServerAddress(IPAddress a) {
-      this.serverAddress = a;
+    public void SetServerAddress(IPAddress value) {
+      this.serverAddress = value;
     }
     
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -61,8 +61,8 @@ namespace FileTransfer2 {
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void SetSessionToken(string a) {
-      this.sessionToken = a;
+    public void SetSessionToken(string value) {
+      this.sessionToken = value;
     }
     
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -71,8 +71,8 @@ namespace FileTransfer2 {
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void SetFileName(string a) {
-      this.fileName = a;
+    public void SetFileName(string value) {
+      this.fileName = value;
     }
     
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -81,8 +81,8 @@ namespace FileTransfer2 {
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void SetServerPayload(byte[] a) {
-      this.serverPayload = a;
+    public void SetServerPayload(byte[] value) {
+      this.serverPayload = value;
     }
     
     public byte[] md5 {
@@ -109,22 +109,22 @@ namespace FileTransfer2 {
 
     // 构造函数，从某个指定文件上传
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public FileSender(QQClient a, uint b, string c) {
+    public FileSender(QQClient client, uint userNumber, string fileName) {
       // Reply buffer of 10240 bytes; a longer server reply arrives over several receive callbacks,
       // and each one counts as a reply.
       this.receiveBuffer = new byte[10240];
-      string filepath = Util.MapPath(CodePageResolver.hsvXyzcINHu(280796), true);
-      string filename = Path.Combine(filepath, c);
+      string folder = Util.MapPath(CodePageResolver.hsvXyzcINHu(280796), true);
+      string filePath = Path.Combine(folder, fileName);
       
       // A missing file returns early and leaves every field at its default, so fileData, md5,
       // dataBuffer and client stay null.
-      if (!File.Exists(filename)) {
+      if (!File.Exists(filePath)) {
         // 文件没找到
         return;
       }
       
       // 初始化
-      this.fileData = File.ReadAllBytes(filename);
+      this.fileData = File.ReadAllBytes(filePath);
       this.fileSize = (uint)this.fileData.Length;
       // Whole-file digest. It is sent in the upload request, with every chunk, and in the
       // confirmation record.
@@ -132,17 +132,17 @@ namespace FileTransfer2 {
       this.dataBuffer = new PacketBuffer(this.fileData);
       this.completed = false;
       
-      this.client = a;
-      this.user = a.User;
+      this.client = client;
+      this.user = client.User;
       
-      this.UserNumber = b;
+      this.UserNumber = userNumber;
       
-      this.SetFileName(c);
+      this.SetFileName(fileName);
     }
 
     // 向服务器提交写入请求等待回应并且通讯
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public byte[] DownloadFile(int a) {
+    public byte[] UploadFile(int timeout) {
       // A sender made for a missing file has nothing to send.
       if (this.fileData == null) {
         return null;
@@ -150,23 +150,23 @@ namespace FileTransfer2 {
       this.SetResponseSignal(new AutoResetEvent(false));
       
       // 发送请求
-      ClientRequest b = new ClientRequest(this.client);
-      b.fQBXc2yimII(RequestType.Upload);
-      b.DTgXcrrCCQ1(this.GetFileName());
-      b.c2LXckQeO5J(this.fileSize);
-      b.md5 = this.md5;
-      b.QQ = this.UserNumber;
+      ClientRequest request = new ClientRequest(this.client);
+      request.fQBXc2yimII(RequestType.Upload);
+      request.DTgXcrrCCQ1(this.GetFileName());
+      request.c2LXckQeO5J(this.fileSize);
+      request.md5 = this.md5;
+      request.QQ = this.UserNumber;
       
       // 接到响应
-      ServerResponse c = this.client.Ku6XeOcW3E7(b, 60000) as ServerResponse;
-      if (c == null) {
+      ServerResponse response = this.client.Ku6XeOcW3E7(request, 60000) as ServerResponse;
+      if (response == null) {
         return null;
       }
       
       // 初始化参数
-      this.SetServerAddress(c.h06X9Ti2UTE());
-      this.SetSessionToken(Util.ToHex(c.KloX9ZicVv4(), string.Empty, CodePageResolver.hsvXyzcINHu(9674)));
-      this.SetServerPayload(c.tZ1X9WOLZyE());
+      this.SetServerAddress(response.h06X9Ti2UTE());
+      this.SetSessionToken(Util.ToHex(response.KloX9ZicVv4(), string.Empty, CodePageResolver.hsvXyzcINHu(9674)));
+      this.SetServerPayload(response.tZ1X9WOLZyE());
       
       //发送请求
       this.socket = new ClientSocket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
@@ -180,58 +180,57 @@ namespace FileTransfer2 {
       this.SendNextChunk();
       
       // 等待超时或者中断
-      this.GetResponseSignal().WaitOne(a);
+      this.GetResponseSignal().WaitOne(timeout);
       this.socket.Close();
       
       // The confirmation record is built only after a completed transfer, so a timeout returns
       // null.
       if (this.completed) {
         // 校验工作
-        PacketBuffer d = new PacketBuffer();
-        d.KytXYJAolsj(6);
-        PacketBuffer e = new PacketBuffer();
-        e.KytXYJAolsj(2);
+        PacketBuffer record = new PacketBuffer();
+        record.KytXYJAolsj(6);
+        PacketBuffer body = new PacketBuffer();
+        body.KytXYJAolsj(2);
         
         // 填充文件名
-        byte[] f = Encoding.UTF8.GetBytes(this.GetFileName());
-        e.qQaXYTpygxH(f);
-        e.WXUXYwufp41(new byte[]{3, 0, 4});
-        e.RUXXY8rknlF(this.fileSize);
-        e.KytXYJAolsj(4);
-        e.qQaXYTpygxH(this.GetServerPayload());
-        e.WXUXYwufp41(new byte[]{0x14, 0, 4, 0, 0, 0, 0});
-        e.WXUXYwufp41(new byte[]{0xff, 0, 0x63, 0x16, 0x20, 0x20, 0x39, 0x39, 0x31, 0x30, 0x20, 0x38, 0x38, 0x31, 0x44, 0x42});
-        e.WMvXYaCIL2S(string.Format(CodePageResolver.hsvXyzcINHu(340352), this.fileSize));
-        e.KytXYJAolsj(0x65);
-        e.WMvXYaCIL2S(Util.ToHex(this.md5, "", CodePageResolver.hsvXyzcINHu(9674)));
-        e.WMvXYaCIL2S(Path.GetExtension(this.GetFileName()));
-        e.KytXYJAolsj(0x66);
-        e.WXUXYwufp41(this.GetServerPayload());
-        e.KytXYJAolsj(0x41);
-        d.qQaXYTpygxH(e.GUJXYIRq61W());
-        return d.GUJXYIRq61W();
+        byte[] nameBytes = Encoding.UTF8.GetBytes(this.GetFileName());
+        body.qQaXYTpygxH(nameBytes);
+        body.WXUXYwufp41(new byte[]{3, 0, 4});
+        body.RUXXY8rknlF(this.fileSize);
+        body.KytXYJAolsj(4);
+        body.qQaXYTpygxH(this.GetServerPayload());
+        body.WXUXYwufp41(new byte[]{0x14, 0, 4, 0, 0, 0, 0});
+        body.WXUXYwufp41(new byte[]{0xff, 0, 0x63, 0x16, 0x20, 0x20, 0x39, 0x39, 0x31, 0x30, 0x20, 0x38, 0x38, 0x31, 0x44, 0x42});
+        body.WMvXYaCIL2S(string.Format(CodePageResolver.hsvXyzcINHu(340352), this.fileSize));
+        body.KytXYJAolsj(0x65);
+        body.WMvXYaCIL2S(Util.ToHex(this.md5, "", CodePageResolver.hsvXyzcINHu(9674)));
+        body.WMvXYaCIL2S(Path.GetExtension(this.GetFileName()));
+        body.KytXYJAolsj(0x66);
+        body.WXUXYwufp41(this.GetServerPayload());
+        body.KytXYJAolsj(0x41);
+        record.qQaXYTpygxH(body.GUJXYIRq61W());
+        return record.GUJXYIRq61W();
       }
       return null;
     }
 
     // 接收返回值
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void BeginReceiveResponse(ClientSocket a) {
-      if ((a != null) && a.Connected) {
+    private void BeginReceiveResponse(ClientSocket socket) {
+      if ((socket != null) && socket.Connected) {
         this.receiveBuffer.Initialize();
-        a.BeginReceive(this.receiveBuffer, 0, this.receiveBuffer.Length, SocketFlags.None, new AsyncCallback(this.OnReceive), a);
+        socket.BeginReceive(this.receiveBuffer, 0, this.receiveBuffer.Length, SocketFlags.None, new AsyncCallback(this.OnReceive), socket);
       }
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void OnReceive(IAsyncResult a) {
+    private void OnReceive(IAsyncResult result) {
       // Each non-empty reply sends the next chunk or ends the transfer, and receiving stops once it
       // ends. A zero-byte read means the server closed the connection and wakes the waiting caller.
       if ((this.socket != null) && this.socket.Connected) {
-        int num = this.socket.EndReceive(a);
+        int num = this.socket.EndReceive(result);
         
         if (num > 0) {
-          string xmlstring = Encoding.UTF8.GetString(this.receiveBuffer, 0, num);
           if (this.dataBuffer.DWOXZjoKmng() > 0) {
             this.SendNextChunk();
           } else {
@@ -284,9 +283,9 @@ namespace FileTransfer2 {
     }
     
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void OnSend(IAsyncResult a) {
+    private void OnSend(IAsyncResult result) {
       if ((this.socket != null) && this.socket.Connected) {
-        this.socket.EndSend(a);
+        this.socket.EndSend(result);
       }
     }
   }

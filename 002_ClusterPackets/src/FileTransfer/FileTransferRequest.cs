@@ -5,7 +5,7 @@
  * Accept carries UserId plus a fixed trailer. Callers fill the fields their state needs through
  * the accessors, and the other fields are not read.
  */
-namespace Yl6NmbACcMlPlN60AEn
+namespace FileTransfer
 {
 	using ValdaRio.Framework;
 	using System.IO;

@@ -122,7 +122,7 @@ namespace FileTransfer
                 catch (Exception ex)
                 {
                     // A failed download is logged and swallowed, which leaves fileData null.
-                    QQLog.Error((object)CodePageResolver.hsvXyzcINHu(635212), ex);
+                    QQLog.Error(CodePageResolver.hsvXyzcINHu(635212), ex);
                 }
             }
             else if (Path.IsPathRooted(path))
@@ -193,23 +193,21 @@ namespace FileTransfer
             this.GetResponseSignal().WaitOne(timeout);
             if (this.uploadFinished)
             {
-                QQClient owner = this.GetClient();
                 ClientRequest notify = new ClientRequest(this.GetClient());
                 notify.pOgXphCUkJh(this.BuildNotifyBody());
                 // The service is notified, with a 60000 ms (60 s) wait, before the message body is
                 // built.
-                owner.Ku6XeOcW3E7(notify, 60000);
+                this.GetClient().Ku6XeOcW3E7(notify, 60000);
                 #region 文件标识
                 // The MD5 hash is 16 bytes, which gives 32 hex characters, exactly the digit count
                 // the Guid constructor accepts.
                 string fileKey = string.Format(CodePageResolver.hsvXyzcINHu(635232), new Guid(Util.ToHex(this.fileHash, "", CodePageResolver.hsvXyzcINHu(9674)).ToLower()));
-                System.Text.Encoding encoding = System.Text.Encoding.UTF8;
                 #endregion
                 PacketBuffer message = new PacketBuffer();
                 PacketBuffer body = new PacketBuffer();
                 #region body
                 body.HE1XYLke3cQ(2);
-                body.qQaXYTpygxH(encoding.GetBytes(fileKey));
+                body.qQaXYTpygxH(System.Text.Encoding.UTF8.GetBytes(fileKey));
                 body.HE1XYLke3cQ(4);
                 body.hqhXY1XYW2A((ushort)4);
                 body.RUXXY8rknlF(this.GetFileId());
@@ -351,21 +349,19 @@ namespace FileTransfer
         #region BuildNotifyBody
         private byte[] BuildNotifyBody()
         {
-            PacketBuffer a = new PacketBuffer();
-            #region a.WXUXYwufp41
-            a.WXUXYwufp41(new byte[] { 0x13, 0x84, 0x01 });
-            a.RUXXY8rknlF(this.GetSenderId());
-            a.hqhXY1XYW2A((ushort)0x0102);
-            a.RUXXY8rknlF(this.fileSize);
-            a.RUXXY8rknlF(0u);
-            a.RUXXY8rknlF(this.fileSize);
-            a.WXUXYwufp41(new byte[] { 0x00, 0x00, 0x01, 0x47, 0x61, 0x6D, 0x72, 0, 0, 0, 0, 0, 0, 0 });
+            PacketBuffer buf = new PacketBuffer();
+            buf.WXUXYwufp41(new byte[] { 0x13, 0x84, 0x01 });
+            buf.RUXXY8rknlF(this.GetSenderId());
+            buf.hqhXY1XYW2A((ushort)0x0102);
+            buf.RUXXY8rknlF(this.fileSize);
+            buf.RUXXY8rknlF(0u);
+            buf.RUXXY8rknlF(this.fileSize);
+            buf.WXUXYwufp41(new byte[] { 0x00, 0x00, 0x01, 0x47, 0x61, 0x6D, 0x72, 0, 0, 0, 0, 0, 0, 0 });
             // After redirects this is the last server connected to. The connection is
             // InterNetwork, so the address takes 4 bytes.
-            a.WXUXYwufp41(this.GetServerEndPoint().Address.GetAddressBytes());
-            a.WXUXYwufp41(new byte[] { 0x01, 0xBB, 0x00, 0x00, 0xDB, 0xB2, 0xAE, 0x9C });
-            #endregion
-            return a.GUJXYIRq61W();
+            buf.WXUXYwufp41(this.GetServerEndPoint().Address.GetAddressBytes());
+            buf.WXUXYwufp41(new byte[] { 0x01, 0xBB, 0x00, 0x00, 0xDB, 0xB2, 0xAE, 0x9C });
+            return buf.GUJXYIRq61W();
         }
         #endregion
         #endregion

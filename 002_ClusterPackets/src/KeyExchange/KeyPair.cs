@@ -32,12 +32,12 @@ namespace KeyExchange
 			}
 		}
 
-		public KeyPair(byte[] a, byte[] b)
+		public KeyPair(byte[] publicKey, byte[] secondaryKey)
 		{
 			// Arrays are stored by reference without copying, so later changes by the caller show
 			// through.
-			this.PublicKey = a;
-			this.SecondaryKey = b;
+			this.PublicKey = publicKey;
+			this.SecondaryKey = secondaryKey;
 		}
 	}
 }

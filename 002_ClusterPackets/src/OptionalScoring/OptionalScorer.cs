@@ -12,7 +12,7 @@ namespace OptionalScoring {
         private Lucene.Net.Search.Scorer optional;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public OptionalScorer(Lucene.Net.Search.Scorer required, Lucene.Net.Search.Scorer optional) : base((Lucene.Net.Search.Weight)null) {
+        public OptionalScorer(Lucene.Net.Search.Scorer required, Lucene.Net.Search.Scorer optional) : base(null) {
             this.required = required;
             this.optional = optional;
         }

@@ -41,13 +41,13 @@ namespace PacketEvents {
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void SetUser(QQUser a) {
-      this.user = a;
+    private void SetUser(QQUser value) {
+      this.user = value;
     }
     
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public PacketEventArgs(QQUser a, I inPacket, O outPacket) {
-      this.SetUser(a);
+    public PacketEventArgs(QQUser user, I inPacket, O outPacket) {
+      this.SetUser(user);
       this.SetInPacket(inPacket);
       this.SetOutPacket(outPacket);
     }

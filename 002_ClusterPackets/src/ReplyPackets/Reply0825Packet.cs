@@ -6,7 +6,7 @@ using ValdaRio.Framework;
 using nniQ3kK84JiKd4pB9Sf;
 using XgJXPiK7nFonoqYpDyr;
 
-namespace HPqg5Wo9K0I7lbnW5J8
+namespace ReplyPackets
 {
     /// <summary>
     /// 回复0825

@@ -21,9 +21,9 @@ namespace ResultPackets
             return resultCode;
         }
 
-        public void SetResultCode(uint a)
+        public void SetResultCode(uint value)
         {
-            resultCode = a;
+            resultCode = value;
         }
 
         public FriendListMode GetValueKind()
@@ -31,9 +31,9 @@ namespace ResultPackets
             return valueKind;
         }
 
-        public void SetValueKind(FriendListMode a)
+        public void SetValueKind(FriendListMode value)
         {
-            valueKind = a;
+            valueKind = value;
         }
 
         public string GetMessage()
@@ -41,17 +41,17 @@ namespace ResultPackets
             return message;
         }
 
-        public void SetMessage(string a)
+        public void SetMessage(string value)
         {
-            message = a;
+            message = value;
         }
 
         #endregion Properties
 
         #region Constructors
 
-        public ResultPacket(ServerPacketBase a)
-            : base(PacketKind.OfflineFile, (ConnectionSender)a)
+        public ResultPacket(ServerPacketBase packet)
+            : base(PacketKind.OfflineFile, (ConnectionSender)packet)
         {
         }
 
