@@ -75,9 +75,9 @@ namespace PluginHost
             {
                 // When the user is not the creator, the user's own member entry is searched for. A
                 // user with no member entry cannot manage the group.
-                ClusterMember c1 = cluster.members.FirstOrDefault(c => c.QQ == this.client.User.QQ);
-                if (c1 != null)
-                    if (c1.IsAdmin()) canManage = true;
+                ClusterMember self = cluster.members.FirstOrDefault(c => c.QQ == this.client.User.QQ);
+                if (self != null)
+                    if (self.IsAdmin()) canManage = true;
             }
             this.InitializeComponent();
         }
@@ -106,10 +106,10 @@ namespace PluginHost
             });
             // This is null when no member matches the creator. string.Format then prints the owner
             // field as empty.
-            ClusterMember c1 = cluster.members.FirstOrDefault(IsCreator);
+            ClusterMember creator = cluster.members.FirstOrDefault(IsCreator);
             Font f = new Font("Microsoft Sans Serif", 12, FontStyle.Bold);
-            Color q1 = Color.Green;
-            AppendFormattedText(f, q1, "群名称：{0}\t群号：{1}\t创建时间：{2}\n群人数：{3}\t最大成员数{4}\n群主：{5}\n管理员：{6}\n群描述：{7}\n群公告：{8}\n", cluster.Name, cluster.ExternalId, cluster.gCrtTime.ToShortDateString(), cluster.gMemNum, cluster.gMaxMem, c1, sb.ToString(), cluster.Description, cluster.Notice);
+            Color color = Color.Green;
+            AppendFormattedText(f, color, "群名称：{0}\t群号：{1}\t创建时间：{2}\n群人数：{3}\t最大成员数{4}\n群主：{5}\n管理员：{6}\n群描述：{7}\n群公告：{8}\n", cluster.Name, cluster.ExternalId, cluster.gCrtTime.ToShortDateString(), cluster.gMemNum, cluster.gMaxMem, creator, sb.ToString(), cluster.Description, cluster.Notice);
         }
 
         private void listMembers_ColumnClick(object c, ColumnClickEventArgs d)

@@ -171,8 +171,8 @@ namespace PluginHost
         /// <summary>
         /// 启用或停用选中的插件
         /// </summary>
-        /// <param name="IfStart">启用后是否显示插件窗口</param>
-        private void TogglePlugin(bool IfStart)
+        /// <param name="showWindow">启用后是否显示插件窗口</param>
+        private void TogglePlugin(bool showWindow)
         {
             try
             {
@@ -248,9 +248,9 @@ namespace PluginHost
                                 string format = Crypto.Decrypt("LigCLdLDl/Xw8RB3bIVpkgnosNeP1QfGEe4X4UV56udvrAsfkLvR+mKCSG/jGrOd", DefaultKeys.LicenseKey);
                                 // The plugin object is passed as the only format argument.
                                 Log(format, _Plugin);
-                                // With IfStart true the plugin's window opens right after a
+                                // With showWindow true the plugin's window opens right after a
                                 // successful start.
-                                if (IfStart)
+                                if (showWindow)
                                 {
                                     _Plugin.ShowForm();
                                 }
