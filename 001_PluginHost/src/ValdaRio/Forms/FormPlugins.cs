@@ -43,33 +43,8 @@ namespace ValdaRio.Forms
 
         public void Download(int PluginId, int FileId)
         {
-            try
-            {
-                string text = Encoding.UTF8.GetString(new HttpWebClient().DownloadData(PluginConfig.Load().ServiceUrl(string.Format("http://market.example/api/downloadFileById/{0}", FileId))));
-                if (text != null)
-                {
-                    UserPluginFile userPluginFile = new JavaScriptSerializer().Deserialize<UserPluginFile>(text);
-                    if (userPluginFile != null)
-                    {
-                        // Only the name part is kept, so the file stays in the download folder.
-                        string pluginFile = Path.Combine(pluginDir, Path.GetFileName(userPluginFile.File));
-                        if (File.Exists(pluginFile))
-                        {
-                            File.Delete(pluginFile);
-                        }
-                        WebClient webClient = new WebClient();
-                        webClient.DownloadFileCompleted += new AsyncCompletedEventHandler(OnDownloadCompleted);
-                        Uri address = new Uri(PluginConfig.Load().ServiceUrl(string.Format("http://market.example/ReleaseFiles/Plugins/{0}", FileId)));
-                        webClient.DownloadFileAsync(address, pluginFile, pluginFile);
-                        return;
-                    }
-                }
-                MessageBox.Show("不存在该插件");
-            }
-            catch (Exception text)
-            {
-                MessageBox.Show(text.Message);
-            }
+            // The file is fetched by its own id, as DownloadNew does.
+            DownloadNew(FileId);
         }
 
         public void DownloadNew(int id)
